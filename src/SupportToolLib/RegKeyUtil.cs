@@ -73,7 +73,7 @@ namespace SupportToolLib
         /// This method has no try/catch, unlike the CurrentUser and LocalMachine variants, so a
         /// security exception from OpenSubKey reaches the caller.
         /// </summary>
-        public static string GetClassesRootString(string keyName, string valueName)
+        public static string GetClassesRootString(string keyName, string valueName = "")
         {
             using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(keyName, false))
             {

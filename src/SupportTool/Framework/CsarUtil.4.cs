@@ -10,7 +10,7 @@ namespace SupportTool.Framework
     /// value it stores in IsInstalled. Checks that call other checks also get those checks' entries
     /// appended, so the contents of Csars depend on which checks ran and in what order.
     /// </summary>
-    internal static class CsarUtil
+    internal static partial class CsarUtil
     {
         /// <summary>
         /// Installed only when both shared libraries carry the CSAR-2739 description and at least

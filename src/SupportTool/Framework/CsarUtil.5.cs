@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using SupportTool.Models.Product;
+using SupportTool.Models;
 using SupportToolLib.Models.v2;
 
 namespace SupportTool.Framework

@@ -13,7 +13,7 @@ namespace SupportTool.Framework
             // The bitness picks the registry view, so a 32-bit client's HKLM settings are read
             // from the 32-bit view on a 64-bit OS. The same mapping is repeated in each HKLM
             // check.
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             // The check compares UnSyncedSentItemsInterval against ranges, with 0 as the Green
             // limit and 15 as the Yellow limit.
@@ -64,7 +64,7 @@ namespace SupportTool.Framework
         internal static HealthCheck CheckSavetoSaveAs(Bitness bitness)
         {
             // This view is used both for the EnableMCC gate and for the SavetoSaveAs value check.
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             HealthCheck healthCheck = new HealthCheck()
             {
@@ -156,7 +156,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckCacheHistory(Bitness bitness)
         {
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             var healthCheck = new HealthCheck()
             {
@@ -183,7 +183,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckCacheRows(Bitness bitness)
         {
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             var healthCheck = new HealthCheck()
             {
@@ -360,7 +360,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckThreshold(Bitness bitness)
         {
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             var healthCheck = new HealthCheck()
             {
@@ -413,7 +413,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckSearchInterval(Bitness bitness)
         {
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             var healthCheck = new HealthCheck()
             {
@@ -504,7 +504,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckRefreshFoldersFromIntegrations(Bitness bitness)
         {
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             var healthCheck = new HealthCheck()
             {
@@ -531,7 +531,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckRefreshCurrentFolderOnly(Bitness bitness)
         {
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             var healthCheck = new HealthCheck()
             {
@@ -557,7 +557,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckRefreshAllFolderContentsAfterDragandDrop(Bitness bitness)
         {
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             var healthCheck = new HealthCheck()
             {
@@ -582,7 +582,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckEnableCustomOpen(Bitness bitness)
         {
-            RegistryView registryView = bitness == Bitness.Bits32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = bitness == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
 
             var healthCheck = new HealthCheck()
             {

@@ -10,7 +10,7 @@ namespace SupportTool.Framework
     /// <summary>
     /// HealthCheckUtil class contains the various health check methods that are part of the health check process.
     /// </summary>
-    internal static class HealthCheckUtil
+    internal static partial class HealthCheckUtil
     {
         /// <summary>
         /// CheckWork10PowerPointLoadBehavior.
@@ -31,7 +31,7 @@ namespace SupportTool.Framework
         {
             // Any bitness other than Bit32 maps to the 64-bit registry view, so only an explicit
             // Bit32 reads the 32-bit view.
-            RegistryView registryView = (bitness == Bitness.Bit32) ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = (bitness == Bitness.x86) ? RegistryView.Registry32 : RegistryView.Registry64;
             HealthCheck health = new HealthCheck
             {
                 Summary = "Microsoft PowerPoint LoadBehavior option for add-ins",
@@ -81,7 +81,7 @@ namespace SupportTool.Framework
         {
             // This follows the same bitness-to-view rule as the PowerPoint check: only Bit32
             // selects the 32-bit view.
-            RegistryView registryView = (bitness == Bitness.Bit32) ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = (bitness == Bitness.x86) ? RegistryView.Registry32 : RegistryView.Registry64;
             HealthCheck health = new HealthCheck
             {
                 Summary = "Microsoft Outlook LoadBehavior option for add-ins",
@@ -537,7 +537,7 @@ namespace SupportTool.Framework
 
         internal static HealthCheck CheckWork10SecuredLocalHost(Bitness bitness)
         {
-            RegistryView registryView = (bitness == Bitness.Bit32) ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = (bitness == Bitness.x86) ? RegistryView.Registry32 : RegistryView.Registry64;
             // The two trailing statuses are passed to the machine-value helper. Both are Yellow
             // here, while HonorSrcPortRequest passes Green and Red.
             return LocalMachineUInt32ValueCheck(
@@ -563,7 +563,7 @@ namespace SupportTool.Framework
         {
             // The key sits under a third-party vendor's hive. It is read with the view chosen from
             // bitness, so a 32-bit request reads the 32-bit view.
-            RegistryView registryView = (bitness == Bitness.Bit32) ? RegistryView.Registry32 : RegistryView.Registry64;
+            RegistryView registryView = (bitness == Bitness.x86) ? RegistryView.Registry32 : RegistryView.Registry64;
             // Green is 2 and Red is 0. The trailing Green and Red statuses are passed to the
             // helper, which decides how they are applied.
             return LocalMachineUInt32ValueCheck(

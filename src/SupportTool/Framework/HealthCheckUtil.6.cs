@@ -65,7 +65,7 @@ namespace SupportTool.Framework
 		{
 			// The selected registry view decides whether the 64-bit or the 32-bit (WOW6432Node)
 			// registry is read.
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -118,7 +118,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckAndTextQueryTerms(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -171,7 +171,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckDisableZeroByteFile(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -197,7 +197,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckBackwardCompatibleAccess(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -221,7 +221,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckIPV6MulticastAddress(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -247,7 +247,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckAllowFlatspaceDocuments(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -360,7 +360,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckWorkGrantTokenExpiry(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -434,7 +434,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckWebContentEnabled(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -490,7 +490,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckAllowUnicodeData(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{
@@ -514,7 +514,7 @@ namespace SupportTool.Framework
 
 		internal static HealthCheck CheckDefaultDocumentClass(Bitness bitness)
 		{
-			var regBitness = (bitness == Bitness.X64Bit) ? RegistryView.Registry64 : RegistryView.Registry32;
+			var regBitness = (bitness == Bitness.x64) ? RegistryView.Registry64 : RegistryView.Registry32;
 
 			HealthCheck health = new HealthCheck
 			{

@@ -21,6 +21,7 @@ namespace SupportToolLib.Models.v2
     [XmlInclude(typeof(Drive))]
     [XmlInclude(typeof(IrmProfessional))]
     [XmlInclude(typeof(IrmStandard))]
+    [XmlInclude(typeof(LotusNotes))]
     public class Client : BaseProduct
     {
         public Client()

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using SupportTool;
 using SupportTool.Models;
+using Framework = SupportTool.Framework;
 namespace SupportToolLib.Models.v2
 {
     /// <summary>

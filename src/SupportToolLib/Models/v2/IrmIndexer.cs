@@ -5,8 +5,8 @@ using System.IO;
 using Microsoft.Win32;
 using SupportTool;
 using SupportTool.Models;
-using static SupportTool.HealthCheck;
-using static SupportTool.RegKeyUtil;
+using static SupportTool.Framework.HealthCheckUtil;
+using static SupportToolLib.RegKeyUtil;
 using static SupportTool.WorkSiteUtil;
 // ReSharper disable ClassCanBeSealed
 // ReSharper disable InconsistentNaming

@@ -207,7 +207,7 @@ namespace SupportToolLib.Models.v2
 
             // Platform is always x64 after a successful check, so the 32-bit view is used only if
             // Platform was set some other way.
-            var appRegistryView = Platform == Bitness.x32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            var appRegistryView = Platform == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
             //Gather Key Values
             CurrentUserRegistry = RegKeyUtil.GetCurrentUserSubKeys(@"SOFTWARE\RAVN\RAVN Manage");
             LocalMachineRegistry = RegKeyUtil.GetLocalMachineSubKeys(@"SOFTWARE\RAVN\RAVN Manage", appRegistryView);

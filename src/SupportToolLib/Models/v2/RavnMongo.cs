@@ -65,7 +65,7 @@ namespace SupportToolLib.Models.v2
                         $"{fInfo.FileMajorPart}.{fInfo.FileMinorPart}.{fInfo.FileBuildPart}.{fInfo.FilePrivatePart}";
                     // Unlike the other products, bitness is read from the executable, so the
                     // 32-bit registry view can be chosen in GetRegistry.
-                    Platform = WorkSiteUtil.IsExe64Bit(RegistryImagePath) ? Bitness.x64 : Bitness.x32;
+                    Platform = WorkSiteUtil.IsExe64Bit(RegistryImagePath) ? Bitness.x64 : Bitness.x86;
                 }
             }
 
@@ -162,7 +162,7 @@ namespace SupportToolLib.Models.v2
 
             // Follows the bitness found from the executable, so a 32-bit install has its MongoDB
             // key read from the 32-bit view.
-            var appRegistryView = Platform == Bitness.x32 ? RegistryView.Registry32 : RegistryView.Registry64;
+            var appRegistryView = Platform == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64;
             //Gather Key Values
             CurrentUserRegistry = RegKeyUtil.GetCurrentUserSubKeys(@"SOFTWARE\MongoDB");
             LocalMachineRegistry = RegKeyUtil.GetLocalMachineSubKeys(@"SOFTWARE\MongoDB", appRegistryView);

@@ -57,6 +57,7 @@ namespace SupportToolLib.Models.v2
     [XmlInclude(typeof(IrmApplicationDesigner))]
     [XmlInclude(typeof(IrmDataLoader))]
     [XmlInclude(typeof(IrmDataModelMergeUtility))]
+    [XmlInclude(typeof(SpmFilesystemAgent))]
     public class Server : BaseProduct
     {
         public Server()

@@ -70,7 +70,7 @@ namespace SupportToolLib.Models.v2
 
             // Platform follows the installed Office bitness, not the client's install folder. The
             // load-behavior and browser checks read their registry settings through it.
-            Platform = GetOfficeBitness() == "x64" ? Bitness.X64 : Bitness.X32;
+            Platform = GetOfficeBitness() == "x64" ? Bitness.x64 : Bitness.x86;
 
             if (IsInstalled)
             {

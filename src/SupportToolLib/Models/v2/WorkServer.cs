@@ -446,7 +446,7 @@ namespace SupportToolLib.Models.v2
 
             // The export bitness flag comes from the OS, not from the install Platform. The extra
             // true argument on the HKLM export is passed only there.
-            WorkSiteUtil.RegistryExport(CurrentUserRegistry, Path.Combine(_settings.SupportPath, Name, "HKCU.txt"), Environment.Is64BitOperatingSystem);
+            WorkSiteUtil.RegistryExport(CurrentUserRegistry, Path.Combine(_settings.SupportPath, Name, "HKCU.txt"), Environment.Is64BitOperatingSystem, false);
             _settings.filesCopied.Add(Path.Combine(_settings.SupportPath, Name, "HKCU.txt"));
             WorkSiteUtil.RegistryExport(LocalMachineRegistry, Path.Combine(_settings.SupportPath, Name, "HKLM.txt"), Environment.Is64BitOperatingSystem, true);
             _settings.filesCopied.Add(Path.Combine(_settings.SupportPath, Name, "HKLM.txt"));

@@ -1,0 +1,6 @@
+namespace SupportToolLib.Models.v2
+{
+    public class FileSite : Client
+    {
+    }
+}
