@@ -392,6 +392,8 @@ namespace SupportTool
                     using (Process process = Process.Start(startInfo))
                     {
                         process.WaitForExit();
+                        if (process.ExitCode != 0)
+                            throw new InvalidOperationException("wevtutil exited with code " + process.ExitCode);
                     }
                     if (File.Exists(source.Filename))
                         filesCopied.Add(source.Filename);
