@@ -31,7 +31,7 @@ namespace SupportToolLib.Models.v2
 
         public override void CheckInstallation()
         {
-            WorkSiteUtil.PrintStatus("Checking for Work Refile Server: ", _settings.IsVerbose);
+            WorkSiteUtil.PrintStatus("Checking for WorkSite Connector: ", _settings.IsVerbose);
             // Uses the 64-bit registry view, so the key is read regardless of this process's
             // bitness.
             if (!String.IsNullOrWhiteSpace(RegKeyUtil.GetLocalMachineString("SYSTEM\\CurrentControlSet\\Services\\WorkSite Connector", "ImagePath", RegistryView.Registry64)))
