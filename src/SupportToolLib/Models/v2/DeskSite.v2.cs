@@ -473,8 +473,9 @@ namespace SupportToolLib.Models.v2
                 this.LocalMachineRegistry.AddRange(RegKeyUtil.GetLocalMachineSubKeys(@"Software\Microsoft\Office\PowerPoint\Addins\WorkSiteOffice2007Addins.Connect", RegistryView.Registry64));
             }
 
-            // Both exports are written into the product folder that CheckInstallation creates. The
-            // last argument is true only for the HKLM export.
+            // Both exports are written into the product folder that CheckInstallation creates,
+            // after the passwords are removed. The last argument is true only for the HKLM export.
+            SanitizeRegistry();
             WorkSiteUtil.RegistryExport(this.CurrentUserRegistry, Path.Combine(_settings.SupportPath, Name, "HKCU.txt"), Environment.Is64BitOperatingSystem, false);
             _settings.filesCopied.Add(Path.Combine(_settings.SupportPath, Name, "HKCU.txt"));
             WorkSiteUtil.RegistryExport(this.LocalMachineRegistry, Path.Combine(_settings.SupportPath, Name, "HKLM.txt"), Environment.Is64BitOperatingSystem, true);

@@ -154,7 +154,8 @@ namespace SupportToolLib.Models.v2
             this.LocalMachineRegistry.AddRange(RegKeyUtil.GetLocalMachineSubKeys(@"Software\Interwoven\WorkSite\Server Common", architecture));
 
             // HKCU.txt and HKLM.txt go straight into the product folder, so CheckInstallation must
-            // have run first and created it.
+            // have run first and created it. Credentials are removed before the export.
+            SanitizeRegistry();
             WorkSiteUtil.RegistryExport(this.CurrentUserRegistry, Path.Combine(_settings.SupportPath, this.Name, "HKCU.txt"), Environment.Is64BitOperatingSystem, false);
             this._settings.filesCopied.Add(Path.Combine(_settings.SupportPath, this.Name, "HKCU.txt"));
             WorkSiteUtil.RegistryExport(this.LocalMachineRegistry, Path.Combine(_settings.SupportPath, this.Name, "HKLM.txt"), Environment.Is64BitOperatingSystem, true);

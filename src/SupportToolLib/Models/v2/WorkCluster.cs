@@ -148,7 +148,8 @@ namespace SupportToolLib.Models.v2
             this.LocalMachineRegistry.AddRange(RegKeyUtil.GetLocalMachineSubKeys(@"Software\Interwoven\WorkSite\Server Common", architecture));
 
             // The export files are written into the product folder created during
-            // CheckInstallation.
+            // CheckInstallation, credentials removed first.
+            SanitizeRegistry();
             WorkSiteUtil.RegistryExport(this.CurrentUserRegistry, Path.Combine(_settings.SupportPath, this.Name, "HKCU.txt"), Environment.Is64BitOperatingSystem, false);
             this._settings.filesCopied.Add(Path.Combine(_settings.SupportPath, this.Name, "HKCU.txt"));
             WorkSiteUtil.RegistryExport(this.LocalMachineRegistry, Path.Combine(_settings.SupportPath, this.Name, "HKLM.txt"), Environment.Is64BitOperatingSystem, true);

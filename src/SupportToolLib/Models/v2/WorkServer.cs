@@ -445,7 +445,8 @@ namespace SupportToolLib.Models.v2
             LocalMachineRegistry.AddRange(RegKeyUtil.GetLocalMachineSubKeys("Software\\Interwoven\\WorkSite\\imRulesEngine", registryView));
 
             // The export bitness flag comes from the OS, not from the install Platform. The extra
-            // true argument on the HKLM export is passed only there.
+            // true argument on the HKLM export is passed only there. Credentials are removed first.
+            SanitizeRegistry();
             WorkSiteUtil.RegistryExport(CurrentUserRegistry, Path.Combine(_settings.SupportPath, Name, "HKCU.txt"), Environment.Is64BitOperatingSystem, false);
             _settings.filesCopied.Add(Path.Combine(_settings.SupportPath, Name, "HKCU.txt"));
             WorkSiteUtil.RegistryExport(LocalMachineRegistry, Path.Combine(_settings.SupportPath, Name, "HKLM.txt"), Environment.Is64BitOperatingSystem, true);
@@ -453,9 +454,8 @@ namespace SupportToolLib.Models.v2
         }
 
         /// <summary>
-        /// This removes credential values from the captured HKLM data, in memory. It must run
-        /// before anything writes LocalMachineRegistry again; GetRegistry has already exported
-        /// HKLM.txt, so this does not change that file unless it is exported later. It assumes
+        /// This removes credential values from the captured HKLM data, in memory. GetRegistry runs
+        /// it before exporting HKLM.txt, so neither that file nor support.ws holds them. It assumes
         /// GetRegistry has filled LocalMachineRegistry, because a null list throws here.
         /// </summary>
         public override void SanitizeRegistry()
