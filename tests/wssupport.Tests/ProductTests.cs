@@ -1,0 +1,189 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.CSharp;
+using SupportTool;
+using SupportToolLib;
+using SupportToolLib.Models.Common;
+using SupportToolLib.Models.v2;
+using Xunit;
+
+namespace wssupport.Tests
+{
+    /// <summary>
+    /// Installed products gathered as Program runs them on a stand-in machine, then the rules the
+    /// product helpers rest on.
+    /// </summary>
+    public class ProductTests
+    {
+        /// <summary>
+        /// Compiles source to an exe under the machine's root and returns its path.
+        /// </summary>
+        private static string Compile(StandInMachine machine, string relativePath, string platform, string source)
+        {
+            string file = Path.Combine(machine.Root, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            var parameters = new CompilerParameters { OutputAssembly = file, GenerateExecutable = true, CompilerOptions = "-platform:" + platform };
+            Assert.Empty(new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source).Errors);
+            return file;
+        }
+
+        /// <summary>
+        /// A PE file with the given FileDescription and FileVersion.
+        /// </summary>
+        private static string Pe(StandInMachine machine, string relativePath, string description, string version, string platform = "x86")
+        {
+            return Compile(machine, relativePath, platform, "[assembly: System.Reflection.AssemblyTitle(\"" + description +
+                "\")] [assembly: System.Reflection.AssemblyFileVersion(\"" + version + "\")] class P { static void Main() { } }");
+        }
+
+        [Fact]
+        public void DeskSiteIsGatheredWithHashesBlockedFilesAndNoPassword()
+        {
+            using (var machine = new StandInMachine())
+            {
+                string exe = Pe(machine, "desksite/thinclient.exe", "Work client", "9.3.6.310");
+                string blocked = Pe(machine, "desksite/blocked.dll", "Blocked", "9.3.6.310");
+                machine.WriteFile("desksite/blocked.dll:Zone.Identifier:$DATA", "[ZoneTransfer]\nZoneId=3\n");
+                machine.WriteFile("home/.local/share/Interwoven/WorkSite/nrtdde.ini", "[DDE]");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\Client\Common\Installroot", "path", Path.Combine(machine.Root, "desksite"));
+                machine.SetValue("HKCU", @"Software\Interwoven\WorkSite\8.0\Common\Login\RegisteredServers\dms1", "Password", "secret");
+                machine.SetValue("HKCU", @"Software\Interwoven\WorkSite\8.0\Common\Login\RegisteredServers\dms1", "ServerName", "dms1");
+
+                string output = machine.Run("-verbose", "-sha256", "-avcheck", "-nozip").Output;
+                string folder = Path.Combine(machine.SupportPath, "DeskSite");
+                Assert.Contains("Checking for DeskSite: Found", output);
+                Assert.Contains(exe + "\tDescription: Work client\tFile Version: 9.3.6.310\tProduct Version: 9.3.6.310\tSHA256: " + FileUtil.ComputeFileSHA256(exe),
+                    File.ReadAllText(Path.Combine(folder, "FileSummary.txt")));
+                Assert.Equal(blocked, File.ReadAllText(Path.Combine(folder, "BlockedFiles.txt")).Trim());
+                string hkcu = File.ReadAllText(Path.Combine(folder, "HKCU.txt"));
+                Assert.Contains("\"ServerName\" (String) = dms1", hkcu);
+                Assert.DoesNotContain("Password", hkcu);
+                Assert.All(new[] { "HKLM.txt", "MissingPrereqSummary.txt", "AntivirusExclusions.txt", "NRTDDE/nrtdde.ini" },
+                    o => Assert.True(File.Exists(Path.Combine(folder, o)), o));
+            }
+        }
+
+        [Fact]
+        public void WorkServerCopiesServiceLogsAndCrashDumpsOnlyWhenAsked()
+        {
+            using (var machine = new StandInMachine())
+            {
+                Pe(machine, "server/imdmssvc.dll", "Server service", "10.1.5.20", "x64");
+                machine.WriteFile("dumps/imDmsSvc_1.dmp", "dump");
+                machine.WriteFile("redis/redis-server.exe", "MZ");
+                machine.WriteFile("redis/logs/redis.txt", "log");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\Server Common", "Install Path", Path.Combine(machine.Root, "server"));
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\imDmsSvc", "Crash Dump Directory", Path.Combine(machine.Root, "dumps"));
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\imDmsSvc", "Password", "secret");
+                // Windows paths: Server.GetLogInfo cuts a service's executable at its last backslash.
+                machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Services\Redis", "ImagePath", "\"" + machine.Root + @"\redis\redis-server.exe"" --service-run");
+                string folder = Path.Combine(machine.SupportPath, "Work Server");
+
+                Assert.Contains("Checking for Work Server: Found", machine.Run("-verbose", "-sha256", "-avcheck", "-capturedmp", "-nozip").Output);
+                Assert.All(new[] { "Crash Dumps/imDmsSvc_1.dmp", "Redis/redis.txt", "AntivirusExclusions.txt", "MissingPrereqSummary.txt", "HKCU.txt" },
+                    o => Assert.True(File.Exists(Path.Combine(folder, o)), o));
+                Assert.Contains("SHA256: ", File.ReadAllText(Path.Combine(folder, "FileSummary.txt")));
+                Assert.DoesNotContain("Password", File.ReadAllText(Path.Combine(folder, "HKLM.txt")));
+
+                Directory.Delete(machine.SupportPath, true);
+                machine.Run("-nozip");
+                Assert.False(Directory.Exists(Path.Combine(folder, "Crash Dumps")) || File.Exists(Path.Combine(folder, "AntivirusExclusions.txt")));
+                Assert.DoesNotContain("SHA256", File.ReadAllText(Path.Combine(folder, "FileSummary.txt")));
+            }
+        }
+
+        [Fact]
+        public void ConnectorLogsComeFromItsCfgAndSupportWsListsIt()
+        {
+            using (var machine = new StandInMachine())
+            {
+                string exe = Pe(machine, "connector/connector.exe", "Connector", "10.2.0.1", "x64");
+                machine.WriteFile("connector/WorkSite Connector.cfg", "[Service]\nPort=1\n[Logging]\nLogDirectory=" + Path.Combine(machine.Root, "connector-logs") + "\n");
+                machine.WriteFile("connector-logs/application.log", "log");
+                machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Services\WorkSite Connector", "ImagePath", "\"" + exe + "\" -service");
+
+                var run = machine.Run("-verbose", "-sha256", "-nozip");
+                string folder = Path.Combine(machine.SupportPath, "WorkSite Indexer", "WorkSite Connector");
+                Assert.Contains("Checking for WorkSite Connector: Found", run.Output);
+                Assert.All(new[] { "logs/application.log", "conf/WorkSite Connector.cfg", "FileSummary.txt", "MissingPrereqSummary.txt" },
+                    o => Assert.True(File.Exists(Path.Combine(folder, o)), o));
+                BaseProduct product = XmlUtil.DeserializeAndDecompress<Configuration>(Path.Combine(machine.SupportPath, "support.ws")).Products.Single();
+                Assert.Equal(Bitness.x64, product.Platform);
+                Assert.Equal(FileUtil.ComputeFileSHA256(exe), product.Files.Single().SHA256);
+            }
+        }
+
+        [Theory]
+        [InlineData("\"/opt/a b/svc.exe\" -service", "/opt/a b/svc.exe")]
+        [InlineData("/opt/ab/svc.EXE -k run", "/opt/ab/svc.EXE")]
+        [InlineData("%WSSUPPORT_TEST_ROOT%/svc.exe", "/opt/root/svc.exe")]
+        [InlineData("", null)]
+        public void ImagePathGivesTheExecutable(string imagePath, string expected)
+        {
+            Environment.SetEnvironmentVariable("WSSUPPORT_TEST_ROOT", "/opt/root");
+            Assert.Equal(expected, WorkSiteUtil.GetFilePathFromServiceImagePath(imagePath));
+        }
+
+        [Fact]
+        public void PeHeaderTellsBitness()
+        {
+            using (var machine = new StandInMachine())
+            {
+                Assert.True(WorkSiteUtil.IsExe64Bit(Pe(machine, "x64.exe", "x", "1.0.0.0", "x64")));
+                Assert.False(WorkSiteUtil.IsExe64Bit(Pe(machine, "x86.exe", "x", "1.0.0.0")));
+            }
+        }
+
+        [Fact]
+        public void VerboseChecksPreferHkcuOverHklm()
+        {
+            using (var machine = new StandInMachine())
+            {
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\8.0\iManExt", "DebugLog", 1);
+                machine.SetValue("HKCU", @"Software\Interwoven\WorkSite\8.0\iManExt", "DebugLog", 0);
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\Client\Common", "Middleware Logging", 1);
+                // The checks read the registry, so they run in a child process on the stand-in machine.
+                string probe = Compile(machine, "probe.exe", "anycpu", @"using System; using System.Reflection; class P { static void Main(string[] a) {
+                    var assembly = Assembly.LoadFrom(a[0]); var platform = Enum.Parse(assembly.GetType(""SupportToolLib.Models.v2.Bitness""), ""x64"");
+                    foreach (string name in new[] { ""IsIManExtVerbose"", ""IsMiddlewareVerbose"" })
+                        Console.Write(assembly.GetType(""SupportTool.WorkSiteUtil"").GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new[] { platform }) + "" ""); } }");
+                Assert.Equal("False True", machine.RunExe(probe, "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "wssupport.exe") + "\"").Output.Trim());
+            }
+        }
+
+        [Fact]
+        public void SanitizeRemovesPasswordsUnderRegisteredServersOnly()
+        {
+            Func<string, RegistrySettings> key = name => new RegistrySettings
+            {
+                RegistryKeyName = name,
+                RegistryKeyValues = { new RegistryValue { Name = "PASSWORD" }, new RegistryValue { Name = "ServerName" } }
+            };
+            var deskSite = new DeskSite { CurrentUserRegistry = new List<RegistrySettings>
+            {
+                key(@"HKEY_CURRENT_USER\software\interwoven\worksite\8.0\common\login\registeredservers\dms1"),
+                key(@"HKEY_CURRENT_USER\software\interwoven\worksite\8.0\common\login\registeredservers")
+            } };
+            deskSite.SanitizeRegistry();
+            Assert.Equal(new[] { "ServerName" }, deskSite.CurrentUserRegistry[0].RegistryKeyValues.Select(o => o.Name));
+            Assert.Equal(2, deskSite.CurrentUserRegistry[1].RegistryKeyValues.Count);
+        }
+
+        [Fact]
+        public void WorkSiteFilePatternMatchesTopLevelFiles()
+        {
+            using (var machine = new StandInMachine())
+            {
+                var product = new WorkServer();
+                machine.WriteFile("spm/blocks-agents-fs-spm-releases-v1.2.jar", "jar");
+                machine.WriteFile("spm/blocks-server-spm-releases-v1.2.jar", "jar");
+                machine.WriteFile("spm/old/blocks-agents-fs-spm-releases-v1.1.jar", "jar");
+                WorkSiteUtil.CheckForWorkSiteFile(product, Path.Combine(machine.Root, "spm"), "blocks-agents-*-spm-releases-v*.jar", false);
+                Assert.Equal("blocks-agents-fs-spm-releases-v1.2.jar", Path.GetFileName(product.Files.Single().FileName));
+            }
+        }
+    }
+}
