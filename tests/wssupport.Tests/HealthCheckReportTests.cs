@@ -1,0 +1,65 @@
+using System.IO;
+using SupportTool.Framework;
+using SupportToolLib.Models.v2;
+using Xunit;
+
+namespace wssupport.Tests
+{
+    public class HealthCheckReportTests
+    {
+        /// <summary>
+        /// Writes the report of one configuration holding products into a temporary file and returns it.
+        /// </summary>
+        private static string Report(params BaseProduct[] products)
+        {
+            var configuration = new Configuration { MachineName = "pc-1", UserName = "ann" };
+            configuration.Products.AddRange(products);
+            string file = Path.GetTempFileName();
+            new HealthCheckReportUtil(configuration).WriteHealthCheck(file);
+            string html = File.ReadAllText(file);
+            File.Delete(file);
+            return html;
+        }
+
+        [Theory]
+        [InlineData(HealthCheckType.Registry, "HKLM", true, true)]
+        [InlineData(HealthCheckType.RegistryRange, "HKCU", true, true)]
+        [InlineData(HealthCheckType.RegistryNoCurrentValue, "HKLM", false, true)]
+        [InlineData(HealthCheckType.RegistryNoRecommendation, "HKLM", true, false)]
+        [InlineData(HealthCheckType.ConfigFile, null, true, true)]
+        [InlineData(HealthCheckType.FileCount, "HKLM", true, true)]
+        [InlineData(HealthCheckType.NoRecommendation, null, true, false)]
+        [InlineData(HealthCheckType.NoValue, null, false, false)]
+        public void EachTypeShowsItsValues(HealthCheckType type, string hive, bool current, bool recommended)
+        {
+            var product = new Client { Name = "Prod", Version = "1.2" };
+            product.HealthCheck.Add(new HealthCheck { Type = type, Status = HealthCheckStatus.Red, Summary = "Check", RegistryHive = hive, RegistryKey = @"Software\K", RegistryValue = "V",
+                CurrentValue = "cur-9", GreenValue = "green-9", YellowValue = "yellow-9", RedValue = "red-9" });
+            string html = Report(product);
+
+            Assert.Contains("<tr class=\"Red\"><th>Red</th><th>Check</th></tr>", html);
+            Assert.Equal(hive != null, html.Contains(hive + @"\Software\K : V"));
+            Assert.Equal(current, html.Contains("cur-9"));
+            foreach (string value in new[] { "green-9", "yellow-9", "red-9" })
+                Assert.Equal(recommended, html.Contains(value));
+        }
+
+        [Fact]
+        public void ChecksAreGroupedByCategoryInDeclaredOrderRedFirst()
+        {
+            var product = new Client { Name = "Prod", Version = "1.2" };
+            product.HealthCheck.Add(new HealthCheck { Category = HealthCheckCategory.Login, Status = HealthCheckStatus.Green, Summary = "login-green" });
+            product.HealthCheck.Add(new HealthCheck { Category = HealthCheckCategory.Performance, Status = HealthCheckStatus.Green, Summary = "perf-green" });
+            product.HealthCheck.Add(new HealthCheck { Category = HealthCheckCategory.Performance, Status = HealthCheckStatus.Red, Summary = "perf-red a<b", Description = "<b>as is</b>" });
+            product.HealthCheck.Add(new HealthCheck { Category = HealthCheckCategory.Performance, Status = HealthCheckStatus.Yellow, Summary = "perf-yellow" });
+            string html = Report(product, new Client { Name = "Idle", Version = "3.4" });
+
+            string[] order = { "<h2>Prod 1.2</h2>", "<h3>Performance</h3>", "perf-red a&lt;b", "<b>as is</b>", "perf-yellow", "perf-green", "<h3>Login Problems</h3>", "login-green" };
+            for (int i = 1; i < order.Length; i++)
+                Assert.True(html.IndexOf(order[i - 1]) >= 0 && html.IndexOf(order[i - 1]) < html.IndexOf(order[i]), order[i]);
+            Assert.DoesNotContain("Idle", html);
+            Assert.DoesNotContain("Stability", html);
+            Assert.DoesNotContain("<script", html);
+        }
+    }
+}
