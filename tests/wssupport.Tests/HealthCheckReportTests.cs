@@ -1,4 +1,6 @@
+using System.CodeDom.Compiler;
 using System.IO;
+using Microsoft.CSharp;
 using SupportTool.Framework;
 using SupportToolLib.Models.v2;
 using Xunit;
@@ -7,6 +9,49 @@ namespace wssupport.Tests
 {
     public class HealthCheckReportTests
     {
+        [Fact]
+        public void RunReportsInstalledProductsChecksAndCsars()
+        {
+            using (var machine = new StandInMachine())
+            {
+                string report = Path.Combine(machine.SupportPath, "healthcheck.html");
+                machine.Run("-nozip");
+                Assert.False(File.Exists(report));
+
+                string folder = Path.Combine(machine.Root, "DeskSite");
+                Directory.CreateDirectory(folder);
+                Compile(Path.Combine(folder, "thinclient.exe"), "DeskSite", "9.3.6.600");
+                Compile(Path.Combine(folder, "imanext.dll"), "daldaTia COM Extension Library (CSAR-2746)", "9.3.6.600");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\Client\Common\Installroot", "path", folder);
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\Client\Common\Options", "Browser", "n");
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\Client\DeskSite", "LegacyGridView", 7);
+                var (exitCode, output) = machine.Run("-nozip");
+
+                Assert.True(exitCode == 0, output);
+                string html = File.ReadAllText(report);
+                Assert.Contains("<h2>DeskSite 9.3.6.600</h2>", html);
+                Assert.Matches("<h3>Performance</h3>((?!<h3>).)*<tr class=\"Green\"><th>Green</th><th>Browser</th>((?!</table>).)*Current Value</th><td>n</td>", Flat(html));
+                Assert.Matches("<h3>Unexpected Behavior</h3>((?!<h3>).)*<tr class=\"Red\"><th>Red</th><th>LegacyGridView</th>((?!</table>).)*Current Value</th><td>7</td>", Flat(html));
+                Assert.Matches("CSAR-2746</a>((?!</tr>).)*<td>Installed</td>", Flat(html));
+                Assert.Matches("CSAR-2738</a>((?!</tr>).)*<td>Missing</td>", Flat(html));
+            }
+        }
+
+        /// <summary>
+        /// Compiles a small library at file whose version resource holds description and version.
+        /// </summary>
+        private static void Compile(string file, string description, string version)
+        {
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { OutputAssembly = file },
+                "[assembly: System.Reflection.AssemblyTitle(\"" + description + "\")][assembly: System.Reflection.AssemblyFileVersion(\"" + version + "\")]");
+            Assert.False(results.Errors.HasErrors);
+        }
+
+        /// <summary>
+        /// The text on one line, for patterns that span lines.
+        /// </summary>
+        private static string Flat(string html) => html.Replace("\n", " ");
+
         /// <summary>
         /// Writes the report of one configuration holding products into a temporary file and returns it.
         /// </summary>
