@@ -1,0 +1,110 @@
+using System.CodeDom.Compiler;
+using System.IO;
+using Microsoft.CSharp;
+using SupportTool.Framework;
+using SupportToolLib.Models.v2;
+using Xunit;
+
+namespace wssupport.Tests
+{
+    public class HealthCheckReportTests
+    {
+        [Fact]
+        public void RunReportsInstalledProductsChecksAndCsars()
+        {
+            using (var machine = new StandInMachine())
+            {
+                string report = Path.Combine(machine.SupportPath, "healthcheck.html");
+                machine.Run("-nozip");
+                Assert.False(File.Exists(report));
+
+                string folder = Path.Combine(machine.Root, "DeskSite");
+                Directory.CreateDirectory(folder);
+                Compile(Path.Combine(folder, "thinclient.exe"), "DeskSite", "9.3.6.600");
+                Compile(Path.Combine(folder, "imanext.dll"), "daldaTia COM Extension Library (CSAR-2746)", "9.3.6.600");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\Client\Common\Installroot", "path", folder);
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\Client\Common\Options", "Browser", "n");
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\Client\DeskSite", "LegacyGridView", 7);
+                var (exitCode, output) = machine.Run("-nozip");
+
+                Assert.True(exitCode == 0, output);
+                string html = File.ReadAllText(report);
+                Assert.Contains("<h2>DeskSite 9.3.6.600</h2>", html);
+                Assert.Matches("<h3>Performance</h3>((?!<h3>).)*<tr class=\"Green\"><th>Green</th><th>Browser</th>((?!</table>).)*Current Value</th><td>n</td>", Flat(html));
+                Assert.Matches("<h3>Unexpected Behavior</h3>((?!<h3>).)*<tr class=\"Red\"><th>Red</th><th>LegacyGridView</th>((?!</table>).)*Current Value</th><td>7</td>", Flat(html));
+                Assert.Matches("CSAR-2746</a>((?!</tr>).)*<td>Installed</td>", Flat(html));
+                Assert.Matches("CSAR-2738</a>((?!</tr>).)*<td>Missing</td>", Flat(html));
+            }
+        }
+
+        /// <summary>
+        /// Compiles a small library at file whose version resource holds description and version.
+        /// </summary>
+        private static void Compile(string file, string description, string version)
+        {
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { OutputAssembly = file },
+                "[assembly: System.Reflection.AssemblyTitle(\"" + description + "\")][assembly: System.Reflection.AssemblyFileVersion(\"" + version + "\")]");
+            Assert.False(results.Errors.HasErrors);
+        }
+
+        /// <summary>
+        /// The text on one line, for patterns that span lines.
+        /// </summary>
+        private static string Flat(string html) => html.Replace("\n", " ");
+
+        /// <summary>
+        /// Writes the report of one configuration holding products into a temporary file and returns it.
+        /// </summary>
+        private static string Report(params BaseProduct[] products)
+        {
+            var configuration = new Configuration { MachineName = "pc-1", UserName = "ann" };
+            configuration.Products.AddRange(products);
+            string file = Path.GetTempFileName();
+            new HealthCheckReportUtil(configuration).WriteHealthCheck(file);
+            string html = File.ReadAllText(file);
+            File.Delete(file);
+            return html;
+        }
+
+        [Theory]
+        [InlineData(HealthCheckType.Registry, "HKLM", true, true)]
+        [InlineData(HealthCheckType.RegistryRange, "HKCU", true, true)]
+        [InlineData(HealthCheckType.RegistryNoCurrentValue, "HKLM", false, true)]
+        [InlineData(HealthCheckType.RegistryNoRecommendation, "HKLM", true, false)]
+        [InlineData(HealthCheckType.ConfigFile, null, true, true)]
+        [InlineData(HealthCheckType.FileCount, "HKLM", true, true)]
+        [InlineData(HealthCheckType.NoRecommendation, null, true, false)]
+        [InlineData(HealthCheckType.NoValue, null, false, false)]
+        public void EachTypeShowsItsValues(HealthCheckType type, string hive, bool current, bool recommended)
+        {
+            var product = new Client { Name = "Prod", Version = "1.2" };
+            product.HealthCheck.Add(new HealthCheck { Type = type, Status = HealthCheckStatus.Red, Summary = "Check", RegistryHive = hive, RegistryKey = @"Software\K", RegistryValue = "V",
+                CurrentValue = "cur-9", GreenValue = "green-9", YellowValue = "yellow-9", RedValue = "red-9" });
+            string html = Report(product);
+
+            Assert.Contains("<tr class=\"Red\"><th>Red</th><th>Check</th></tr>", html);
+            Assert.Equal(hive != null, html.Contains(hive + @"\Software\K : V"));
+            Assert.Equal(current, html.Contains("cur-9"));
+            foreach (string value in new[] { "green-9", "yellow-9", "red-9" })
+                Assert.Equal(recommended, html.Contains(value));
+        }
+
+        [Fact]
+        public void ChecksAreGroupedByCategoryInDeclaredOrderRedFirst()
+        {
+            var product = new Client { Name = "Prod", Version = "1.2" };
+            product.HealthCheck.Add(new HealthCheck { Category = HealthCheckCategory.Login, Status = HealthCheckStatus.Green, Summary = "login-green" });
+            product.HealthCheck.Add(new HealthCheck { Category = HealthCheckCategory.Performance, Status = HealthCheckStatus.Green, Summary = "perf-green" });
+            product.HealthCheck.Add(new HealthCheck { Category = HealthCheckCategory.Performance, Status = HealthCheckStatus.Red, Summary = "perf-red a<b", Description = "<b>as is</b>" });
+            product.HealthCheck.Add(new HealthCheck { Category = HealthCheckCategory.Performance, Status = HealthCheckStatus.Yellow, Summary = "perf-yellow" });
+            string html = Report(product, new Client { Name = "Idle", Version = "3.4" });
+
+            string[] order = { "<h2>Prod 1.2</h2>", "<h3>Performance</h3>", "perf-red a&lt;b", "<b>as is</b>", "perf-yellow", "perf-green", "<h3>Login Problems</h3>", "login-green" };
+            for (int i = 1; i < order.Length; i++)
+                Assert.True(html.IndexOf(order[i - 1]) >= 0 && html.IndexOf(order[i - 1]) < html.IndexOf(order[i]), order[i]);
+            Assert.DoesNotContain("Idle", html);
+            Assert.DoesNotContain("Stability", html);
+            Assert.DoesNotContain("<script", html);
+        }
+    }
+}
