@@ -305,7 +305,7 @@ namespace SupportTool
         {
             return new List<BaseProduct>
             {
-                new DeskSite(settings), new OffSite(settings), new LinkSite(settings),
+                new DeskSite(settings), new FileSite(settings), new OffSite(settings), new LinkSite(settings),
                 new WorkDesktop(settings), new Drive(settings), new IrmProfessional(settings), new IrmStandard(settings),
                 new LotusNotes(settings), new WorkServer(settings), new WorkCluster(settings), new WorkMsh(settings),
                 new WorkWeb(settings), new SupportToolLib.Models.v2.FileShare(settings), new ShareAgent(settings), new Wcse(settings),
