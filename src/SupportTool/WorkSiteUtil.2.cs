@@ -47,14 +47,15 @@ namespace SupportTool
 
         /// <summary>
         /// Adds the files of folder (top level only) that match file, a name or a wildcard
-        /// pattern, to the product's files.
+        /// pattern, to the product's files. A relative folder (under Mono the Windows folder is empty,
+        /// so Sysnative\ is the run folder's) is made full first, as MONO_IOMAP maps only full paths.
         /// </summary>
         internal static void CheckForWorkSiteFile(BaseProduct product, string folder, string file, bool runHash)
         {
-            if (!Directory.Exists(folder))
-                return;
             try
             {
+                if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder = Path.GetFullPath(folder)))
+                    return;
                 foreach (string match in Directory.EnumerateFiles(folder, file, SearchOption.TopDirectoryOnly))
                     AddFile(product, match, runHash);
             }

@@ -1,5 +1,6 @@
 using System.CodeDom.Compiler;
 using System.IO;
+using System.Text.RegularExpressions;
 using Microsoft.CSharp;
 using SupportTool.Framework;
 using SupportToolLib.Models.v2;
@@ -20,8 +21,8 @@ namespace wssupport.Tests
 
                 string folder = Path.Combine(machine.Root, "DeskSite");
                 Directory.CreateDirectory(folder);
-                Compile(Path.Combine(folder, "thinclient.exe"), "DeskSite", "9.3.6.600");
-                Compile(Path.Combine(folder, "imanext.dll"), "daldaTia COM Extension Library (CSAR-2746)", "9.3.6.600");
+                Compile(Path.Combine(folder, "thinclient.exe"), "DeskSite", "9.3.6.50");
+                Compile(Path.Combine(folder, "imanext.dll"), "daldaTia COM Extension Library (CSAR-2715)", "9.3.6.50");
                 machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\Client\Common\Installroot", "path", folder);
                 machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\Client\Common\Options", "Browser", "n");
                 machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\Client\DeskSite", "LegacyGridView", 7);
@@ -29,11 +30,12 @@ namespace wssupport.Tests
 
                 Assert.True(exitCode == 0, output);
                 string html = File.ReadAllText(report);
-                Assert.Contains("<h2>DeskSite 9.3.6.600</h2>", html);
+                Assert.Contains("<h2>DeskSite 9.3.6.50</h2>", html);
                 Assert.Matches("<h3>Performance</h3>((?!<h3>).)*<tr class=\"Green\"><th>Green</th><th>Browser</th>((?!</table>).)*Current Value</th><td>n</td>", Flat(html));
                 Assert.Matches("<h3>Unexpected Behavior</h3>((?!<h3>).)*<tr class=\"Red\"><th>Red</th><th>LegacyGridView</th>((?!</table>).)*Current Value</th><td>7</td>", Flat(html));
-                Assert.Matches("CSAR-2746</a>((?!</tr>).)*<td>Installed</td>", Flat(html));
-                Assert.Matches("CSAR-2738</a>((?!</tr>).)*<td>Missing</td>", Flat(html));
+                // The CSAR checks of 9.3.6.50 run some of them more than once; each is listed once.
+                Assert.Single(Regex.Matches(Flat(html), "CSAR-2715</a>((?!</tr>).)*<td>Installed</td>"));
+                Assert.Single(Regex.Matches(Flat(html), "CSAR-2731</a>((?!</tr>).)*<td>Missing</td>"));
             }
         }
 

@@ -116,6 +116,53 @@ namespace wssupport.Tests
             }
         }
 
+        [Fact]
+        public void ServerProductsGatherTheirOwnPlacesWithoutCredentials()
+        {
+            using (var machine = new StandInMachine())
+            {
+                Pe(machine, "wcse/imEmailSvc.exe", "Exchange", "10.2.0.5");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\imEmailSvc", "Install Path", Path.Combine(machine.Root, "wcse"));
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\imEmailSvc", "SMTP Password", "wcse-smtp-pw");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\imEmailSvc\Databases\db1", "Password", "db-pw");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\imEmailSvc\Databases\db1", "Server", "sql1");
+                Pe(machine, "web/bin/iManage.WorkSite.Web.dll", "Web", "10.3.0.1", "x64");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\8.0\Web Components", "InstallPath", Path.Combine(machine.Root, "web"));
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\Web", "Impersonation Password", "web-pw");
+                string ocr = Pe(machine, "ocr/bin/ocr.exe", "OCR", "10.0.0.1", "x64");
+                machine.WriteFile("ocr/config/rendition.cfg", "cfg");
+                machine.WriteFile("ocr/apache/logs/ocr_access.log", "log");
+                machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Services\iManageWorkOCR", "ImagePath", "\"" + ocr + "\" -srv");
+                machine.WriteFile("prizm/svc/PrizmService.exe", "MZ");
+                machine.WriteFile("prizm/svc/logs/prizm.log", "log");
+                machine.SetValue("HKLM", @"SOFTWARE\Accusoft\PrizmService", "InstallPath", machine.Root + @"\prizm\svc\PrizmService.exe");
+                string content = Pe(machine, "content/content.exe", "Content", "11.0.0.1", "x64");
+                machine.WriteFile("content/WorkSite Workspace Content.cfg", "[Logging]\nLogDirectory=content-logs\n");
+                machine.WriteFile("content/content-logs/application.log", "log");
+                machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Services\WorkSite Workspace Content", "ImagePath", content);
+                // Under Mono the Program Files folders are empty, so these installs sit in the run folder.
+                Pe(machine, "iManage/Records Manager/Application Designer/ApplicationDesigner.exe", "IRM", "5.0.0.1");
+                Pe(machine, "iManage/Records Manager/Data Loader/IRMDataLoader.exe", "IRM", "5.0.0.1");
+                Pe(machine, "daldaTia/Records Manager/Data Model Merge Utility/DataModelUpgradeUtility.exe", "IRM", "5.0.0.1");
+                Pe(machine, "irm/iManageRM.exe", "IRM", "5.0.0.1");
+                Pe(machine, "irm/iManageRMStandard.exe", "IRM", "5.0.0.1");
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\iManageRM\KeyView\General", "Home", Path.Combine(machine.Root, "irm", "keyview"));
+                machine.WriteFile("home/.config/imanage/recordsmanager/user.config", "<c/>");
+                machine.WriteFile("home/.config/daldatia/DataModelUpgradeUtility/user.config", "<c/>");
+
+                string output = machine.Run("-nozip").Output;
+                string exchange = File.ReadAllText(Path.Combine(machine.SupportPath, "Communications Server for Exchange", "HKLM.txt"));
+                Assert.Contains("\"Server\" (String) = sql1", exchange);
+                Assert.DoesNotContain("Password", exchange + File.ReadAllText(Path.Combine(machine.SupportPath, "WorkSite Web", "HKLM.txt")));
+                Assert.DoesNotContain("imEmailSvc", File.ReadAllText(Path.Combine(machine.SupportPath, "Work OCR Server", "FileSummary.txt")));
+                Assert.All(new[] { "Work OCR Server/conf/rendition.cfg", "Work OCR Server/logs/ocr_access.log", "Preview Server Logs/prizm.log",
+                    "WorkSite Indexer/WorkSite Workspace Content/logs/application.log", "IRM Application Designer/AppData/user.config",
+                    "IRM Data Loader/AppData/user.config", "IRM Data Model Merge Utility/AppData/user.config",
+                    "IRM Desktop Client for Records Managers/AppData/user.config", "IRM Desktop Client for Users/AppData/user.config" },
+                    o => Assert.True(File.Exists(Path.Combine(machine.SupportPath, o)), o + output));
+            }
+        }
+
         [Theory]
         [InlineData("\"/opt/a b/svc.exe\" -service", "/opt/a b/svc.exe")]
         [InlineData("/opt/ab/svc.EXE -k run", "/opt/ab/svc.EXE")]

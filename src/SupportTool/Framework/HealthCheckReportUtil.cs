@@ -83,7 +83,8 @@ namespace SupportTool.Framework
                     if (!product.Csars.Any())
                         continue;
                     sb.AppendLine("<h3>CSARs</h3><table><tr><th>CSAR</th><th>Summary</th><th>Description</th><th>Status</th><th>Installed</th></tr>");
-                    foreach (CsarInfo csar in product.Csars)
+                    // The CSAR checks call each other, so one CSAR can be recorded more than once.
+                    foreach (CsarInfo csar in product.Csars.Distinct())
                         sb.AppendLine("<tr><td>" + Link(csar.Number, csar.Link) + "</td><td>" + Encode(csar.Summary) + "</td><td>" + csar.Description + "</td><td class=\"" + csar.Status + "\">" + csar.Status + "</td><td>" + (csar.IsInstalled ? "Installed" : "Missing") + "</td></tr>");
                     sb.AppendLine("</table>");
                 }

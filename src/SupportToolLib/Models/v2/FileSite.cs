@@ -105,14 +105,20 @@ namespace SupportToolLib.Models.v2
         }
 
         /// <summary>
-        /// The base class gathers the files of InstallPath, the iOutlook folder, before the summary
-        /// is written.
+        /// The base class gathers the files of InstallPath, the iOutlook folder; nrtms32.dll is
+        /// gathered as DeskSite does, for the CSARs that look for it.
         /// </summary>
         public override void GetFileInformation(bool runHash)
         {
             WorkSiteUtil.PrintLine("\t\tCapturing FileSite File Information", _settings.IsVerbose);
 
             base.GetFileInformation(runHash);
+
+            if (Environment.Is64BitOperatingSystem)
+            {
+                WorkSiteUtil.CheckForWorkSiteFile(this, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "Sysnative\\"), "nrtms32.dll", runHash);
+            }
+            WorkSiteUtil.CheckForWorkSiteFile(this, Environment.GetFolderPath(Environment.SpecialFolder.System), "nrtms32.dll", runHash);
 
             WorkSiteUtil.WriteFileSummary(this, Path.Combine(_settings.SupportPath, this.Name, "FileSummary.txt"));
             _settings.filesCopied.Add(Path.Combine(_settings.SupportPath, this.Name, "FileSummary.txt"));

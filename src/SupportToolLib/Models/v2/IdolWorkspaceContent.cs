@@ -106,7 +106,7 @@ namespace SupportToolLib.Models.v2
 
             var logInfoList = new List<LogInfo>();
             // Get Log File Location
-            var logLocation = FileUtil.GetIniFileString(Path.Combine(InstallPath,"WorkSite Connector.cfg"),"Logging","LogDirectory");
+            var logLocation = FileUtil.GetIniFileString(Path.Combine(InstallPath,"WorkSite Workspace Content.cfg"),"Logging","LogDirectory");
 
             if (!Path.IsPathRooted(logLocation))
             {

@@ -89,7 +89,7 @@ namespace SupportToolLib.Models.v2
             // User settings come from the current user's roaming profile shared with the other
             // records-manager products.
             log.Add(new LogInfo { Message = "IRM Data Loader user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = "*.xml", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
-            log.Add(new LogInfo { Message = "IRM Data Loader user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = " *.config", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
+            log.Add(new LogInfo { Message = "IRM Data Loader user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = "*.config", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
 
             GetLogInfo(log, _settings.SupportPath, _settings.filesCopied, _settings.directoryCreated);
         }

@@ -123,7 +123,7 @@ namespace SupportToolLib.Models.v2
                 Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "daldatia",
                     "DataModelUpgradeUtility"),
                 FolderName = Path.Combine(Name, "AppData"),
-                LogName = " *.config",
+                LogName = "*.config",
                 DisplayMessage = false,
                 SearchOption = SearchOption.TopDirectoryOnly
             });

@@ -131,7 +131,7 @@ namespace SupportToolLib.Models.v2
             // User settings come from the current user's roaming profile, not from every profile
             // on the machine.
             log.Add(new LogInfo { Message = "IRM Desktop Client for Records Managers user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = "*.xml", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
-            log.Add(new LogInfo { Message = "IRM Desktop Client for Records Managers user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = " *.config", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
+            log.Add(new LogInfo { Message = "IRM Desktop Client for Records Managers user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = "*.config", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
 
             GetLogInfo(log, _settings.SupportPath, _settings.filesCopied, _settings.directoryCreated);
         }

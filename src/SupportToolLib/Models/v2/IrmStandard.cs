@@ -121,7 +121,7 @@ namespace SupportToolLib.Models.v2
             log.Add(new LogInfo { Message = "IRM Desktop Client for Users config", Type = LogType.Folder, Location = this.InstallPath, FolderName = Name, LogName = "*.config", DisplayMessage = false, SearchOption = SearchOption.TopDirectoryOnly });
             // Reads the same per-user folder as the other records-manager products.
             log.Add(new LogInfo { Message = "IRM Desktop Client for Users user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = "*.xml", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
-            log.Add(new LogInfo { Message = "IRM Desktop Client for Users user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = " *.config", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
+            log.Add(new LogInfo { Message = "IRM Desktop Client for Users user settings", Type = LogType.Folder, Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "imanage", "recordsmanager"), FolderName = Path.Combine(Name, "AppData"), LogName = "*.config", DisplayMessage = false, SearchOption = System.IO.SearchOption.TopDirectoryOnly });
 
             GetLogInfo(log, _settings.SupportPath, _settings.filesCopied, _settings.directoryCreated);
         }

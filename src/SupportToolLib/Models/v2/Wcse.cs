@@ -205,7 +205,8 @@ namespace SupportToolLib.Models.v2
             LocalMachineRegistry.AddRange(RegKeyUtil.GetLocalMachineSubKeys(@"SOFTWARE\Autonomy\Worksite\8.0\MailboxAgent", regView));
 
             // The final flag differs between the two exports, so the HKCU and HKLM files are
-            // written with different export options.
+            // written with different export options. Credentials are removed first.
+            SanitizeRegistry();
             WorkSiteUtil.RegistryExport(CurrentUserRegistry, Path.Combine(_settings.SupportPath, Name, "HKCU.txt"), Environment.Is64BitOperatingSystem, false);
             _settings.filesCopied.Add(
                    Path.Combine(_settings.SupportPath, Name, "HKCU.txt"));

@@ -57,7 +57,7 @@ namespace SupportToolLib.Models.v2
 					SvcPath = Path.GetDirectoryName(SvcPath);  // now at bin directory
 					// Two levels up from the exe, e.g. C:\X\bin\iManageWorkOCR.exe gives C:\X;
 					// GetLogs and GetConfiguration build on this.
-					InstallPath = Directory.GetParent(SvcPath).Parent.FullName;  // now at main directory
+					InstallPath = Directory.GetParent(SvcPath).FullName;  // now at main directory
 					IsInstalled = true;
 					Platform = Bitness.x64;
 				}

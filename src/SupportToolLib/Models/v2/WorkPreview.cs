@@ -107,7 +107,7 @@ namespace SupportToolLib.Models.v2
 				{
 					Message = "Accusoft Preview Server",
 					Type = LogType.Folder,
-					Location = Path.Combine(GetLocalMachineString(@"SOFTWARE\Accusoft\PrizmService", "InstallPath", RegistryView.Registry64), @"logs\"),
+					Location = Path.Combine(InstallPath, @"logs\"),
 					FolderName = "Preview Server Logs",
 					LogName = "*.log",
 					DisplayMessage = false,

@@ -194,7 +194,8 @@ namespace SupportToolLib.Models.v2
             LocalMachineRegistry.AddRange(RegKeyUtil.GetLocalMachineSubKeys(
                 "Software\\Interwoven\\WorkSite\\8.0\\Web Components", view));
 
-            //Resave Files
+            //Resave Files, after the password is removed
+            SanitizeRegistry();
             WorkSiteUtil.RegistryExport(CurrentUserRegistry, Path.Combine(_settings.SupportPath, Name, "HKCU.txt"),
                 Environment.Is64BitOperatingSystem, false);
             _settings.filesCopied.Add(Path.Combine(_settings.SupportPath, Name, "HKCU.txt"));
