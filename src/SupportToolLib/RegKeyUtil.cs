@@ -249,8 +249,9 @@ namespace SupportToolLib
                 {
                     
                     // GetSubKeys opens every descendant key and hands them over open. This loop
-                    // does not dispose them.
+                    // disposes each one once it is read.
                     foreach (RegistryKey subkey in GetSubKeys(resultKey))
+                    using (subkey)
                     {
                         if (subkey.ValueCount > 0)
                         {
@@ -310,6 +311,7 @@ namespace SupportToolLib
                 using (RegistryKey resultKey = hklmKey.OpenSubKey(keyName))
                 {
                     foreach (RegistryKey subkey in GetSubKeys(resultKey))
+                    using (subkey)
                     {
                         if (subkey.ValueCount > 0)
                         {
@@ -387,8 +389,8 @@ namespace SupportToolLib
             return keys;
         }
         /// <summary>
-        /// Turns each value into text with its kind name. Kinds not handled here, such as
-        /// ExpandString, QWord and None, are still added, but with Value and Type left unset.
+        /// Turns each value into text with its kind name. Kinds not handled here, such as None,
+        /// are still added, but with Value and Type left unset.
         /// </summary>
         private static List<RegistryValue> GetValues(RegistryKey keyParentArg)
         {
@@ -411,8 +413,14 @@ namespace SupportToolLib
                             reg.Value = int.Parse(keyParentArg.GetValue(value).ToString()).ToString("x8");
                             reg.Type = keyParentArg.GetValueKind(value).ToString();
                             break;
-                        // "normal" value
+                        // qword, written as 16 hex digits like the dword above
+                        case RegistryValueKind.QWord:
+                            reg.Value = long.Parse(keyParentArg.GetValue(value).ToString()).ToString("x16");
+                            reg.Type = keyParentArg.GetValueKind(value).ToString();
+                            break;
+                        // "normal" value; an expandable string is shown expanded
                         case RegistryValueKind.String:
+                        case RegistryValueKind.ExpandString:
                             reg.Value = keyParentArg.GetValue(value).ToString();
                             reg.Type = keyParentArg.GetValueKind(value).ToString();
                             break;

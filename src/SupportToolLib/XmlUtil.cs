@@ -6,7 +6,8 @@ using System.Xml.Serialization;
 namespace SupportToolLib
 {
     /// <summary>
-    /// XML helpers. The Serialize pair writes LZMA-compressed output, not plain XML.
+    /// XML helpers. The Serialize pair reads and writes plain XML; the SerializeAndCompress pair
+    /// writes LZMA-compressed output.
     /// </summary>
     internal static class XmlUtil
     {
@@ -21,7 +22,7 @@ namespace SupportToolLib
             node.Attributes.Append(attr);
         }
         /// <summary>
-        /// Serializes the object to an XML document, then compresses it using LZMA into the file.
+        /// Serializes the object to an XML document in the file, which Deserialize reads back.
         /// </summary>
         /// <typeparam name="T">Type of serializable object to write to XML</typeparam>
         /// <param name="obj">object to serialixe into XML document</param>
@@ -36,10 +37,9 @@ namespace SupportToolLib
                 using (MemoryStream writer = new MemoryStream()) // set up the writer
                 {
                     // XmlSerializer writes UTF-8 XML into memory. The whole document is held in
-                    // memory before it is compressed.
+                    // memory before it is written.
                     x.Serialize(writer, obj);
-                    // Using SevenZip.Compression.LZMA, compress the XML document into the file.
-                    SevenZip.Compression.LZMA.SevenZipHelper.Compress(writer.ToArray(), file);
+                    File.WriteAllBytes(file, writer.ToArray());
                 }
             }
             catch (Exception except) // for debugging

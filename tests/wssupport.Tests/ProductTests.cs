@@ -51,6 +51,8 @@ namespace wssupport.Tests
                 machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\Client\Common\Installroot", "path", Path.Combine(machine.Root, "desksite"));
                 machine.SetValue("HKCU", @"Software\Interwoven\WorkSite\8.0\Common\Login\RegisteredServers\dms1", "Password", "secret");
                 machine.SetValue("HKCU", @"Software\Interwoven\WorkSite\8.0\Common\Login\RegisteredServers\dms1", "ServerName", "dms1");
+                machine.SetValue("HKCU", @"Software\Interwoven\WorkSite\8.0\Common\Login\RegisteredServers\dms1", "LogFolder", "%HOME%/logs", true);
+                machine.SetValue("HKCU", @"Software\Interwoven\WorkSite\8.0\Common\Login\RegisteredServers\dms1", "CacheSize", 1L << 40);
 
                 string output = machine.Run("-verbose", "-sha256", "-avcheck", "-nozip").Output;
                 string folder = Path.Combine(machine.SupportPath, "DeskSite");
@@ -60,6 +62,8 @@ namespace wssupport.Tests
                 Assert.Equal(blocked, File.ReadAllText(Path.Combine(folder, "BlockedFiles.txt")).Trim());
                 string hkcu = File.ReadAllText(Path.Combine(folder, "HKCU.txt"));
                 Assert.Contains("\"ServerName\" (String) = dms1", hkcu);
+                Assert.Contains("\"LogFolder\" (ExpandString) = " + machine.Home + "/logs", hkcu);
+                Assert.Contains("\"CacheSize\" (QWord) = 0000010000000000", hkcu);
                 Assert.DoesNotContain("Password", hkcu);
                 Assert.All(new[] { "HKLM.txt", "MissingPrereqSummary.txt", "AntivirusExclusions.txt", "NRTDDE/nrtdde.ini" },
                     o => Assert.True(File.Exists(Path.Combine(folder, o)), o));

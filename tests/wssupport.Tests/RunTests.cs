@@ -59,6 +59,15 @@ namespace wssupport.Tests
         }
 
         [Fact]
+        public void SerializedXmlReadsBackWithDeserialize()
+        {
+            string file = Path.GetTempFileName();
+            XmlUtil.Serialize(new LogConfig { ConfigSections = new ConfigSections { Section = new ConfigSection { Name = "log4net" } } }, file);
+            Assert.Equal("log4net", XmlUtil.Deserialize<LogConfig>(file)?.ConfigSections.Section.Name);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void NoZipLeavesTheFilesAndOpensTheFolder()
         {
             using (var machine = new StandInMachine())
