@@ -1,8 +1,12 @@
+using System;
 using System.CodeDom.Compiler;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Microsoft.CSharp;
 using SupportTool.Framework;
+using SupportToolLib.Models.Common;
 using SupportToolLib.Models.v2;
 using Xunit;
 
@@ -107,6 +111,43 @@ namespace wssupport.Tests
             Assert.DoesNotContain("Idle", html);
             Assert.DoesNotContain("Stability", html);
             Assert.DoesNotContain("<script", html);
+        }
+
+        /// <summary>
+        /// A CSAR check on a product whose files (path|description|version) are as its hotfix lists them.
+        /// </summary>
+        [Theory]
+        [InlineData("Has934CSAR2658", true, "/opt/ds/emm.dll|EMM for WorkSite (CSAR-2658)|9.3.4.10")]
+        [InlineData("Has85SP3CSAR2037", true, "/opt/ds/DevComponents.DotNetBar2.dll|DevComponents.DotNetBar|12.1.0.0",
+            "/opt/ds/emm.dll|EMM for WorkSite CSAR-2037|8.5.3006.76", "/opt/ds/imanext.dll|WorkSite COM Extension Library (REABuild20141022)|8.5.3006.93",
+            "/opt/ds/imanext2.dll|WorkSite COM Extension Library (REABuild20141022)|8.5.3006.93", "/opt/ds/imanext3.dll|WorkSite COM Extension Library (REABuild20141022)|8.5.3006.93",
+            "/opt/ds/imanextc.dll|iManExtC Module (REABuild20141022)|8.5.3006.93", "/opt/ds/queryboxactivexctrl.ocx|WorkSite desktop common express search control module (REABuild20141022)|8.5.3006.59")]
+        [InlineData("Has936CSAR2738", false, "/opt/ds/WorkSiteOffice2007Addins.dll|daldaTia Office 2007 Integration|9.3.6.600")]
+        public void CsarCheckFindsItsListedFiles(string check, bool installed, params string[] files)
+        {
+            var product = new DeskSite();
+            foreach (string[] file in files.Select(o => o.Split('|')))
+                product.Files.Add(new FileVersionInfoWrapper { FileName = file[0], FileDescription = file[1], FileVersion = file[2] });
+            Assert.Equal(installed, typeof(CsarUtil).GetMethod(check, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { product }));
+        }
+
+        [Fact]
+        public void ReaderFixIsFoundByItsListedHash()
+        {
+            using (var machine = new StandInMachine())
+            {
+                machine.SetValue("HKLM", @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\AcroRd32.exe", "", ProductTests.Pe(machine, "reader/AcroRd32.exe", "Reader", "11.0.23.22"));
+                // The check applies only where Reader is installed, which it reads from the registry, so it runs in a child process.
+                string probe = ProductTests.Compile(machine, "probe.exe", "anycpu", @"using System; using System.Collections; using System.Reflection; class P { static void Main(string[] a) {
+                    var assembly = Assembly.LoadFrom(a[0]); object product = Activator.CreateInstance(assembly.GetType(""SupportToolLib.Models.v2.DeskSite""));
+                    object file = Activator.CreateInstance(assembly.GetType(""SupportToolLib.Models.Common.FileVersionInfoWrapper""));
+                    foreach (string[] p in new[] { new[] { ""FileName"", ""/opt/ds/IManAcrobatReader10.api"" }, new[] { ""FileDescription"", ""IManAcrobatReader10.api"" },
+                        new[] { ""SHA256"", ""143F55CBEDD38FDCCDC31693B63D15B2C40BC137F1EEAAD4C39A90C7E9F13FCA"" } })
+                        file.GetType().GetProperty(p[0]).SetValue(file, p[1], null);
+                    ((IList)product.GetType().GetProperty(""Files"").GetValue(product, null)).Add(file);
+                    Console.Write(assembly.GetType(""SupportTool.Framework.CsarUtil"").GetMethod(""Has85SP3CSAR1911"", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new[] { product })); } }");
+                Assert.Equal("True", machine.RunExe(probe, "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "wssupport.exe") + "\"").Output.Trim());
+            }
         }
     }
 }

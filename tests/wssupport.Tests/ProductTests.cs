@@ -21,7 +21,7 @@ namespace wssupport.Tests
         /// <summary>
         /// Compiles source to an exe under the machine's root and returns its path.
         /// </summary>
-        private static string Compile(StandInMachine machine, string relativePath, string platform, string source)
+        internal static string Compile(StandInMachine machine, string relativePath, string platform, string source)
         {
             string file = Path.Combine(machine.Root, relativePath);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -33,7 +33,7 @@ namespace wssupport.Tests
         /// <summary>
         /// A PE file with the given FileDescription and FileVersion.
         /// </summary>
-        private static string Pe(StandInMachine machine, string relativePath, string description, string version, string platform = "x86")
+        internal static string Pe(StandInMachine machine, string relativePath, string description, string version, string platform = "x86")
         {
             return Compile(machine, relativePath, platform, "[assembly: System.Reflection.AssemblyTitle(\"" + description +
                 "\")] [assembly: System.Reflection.AssemblyFileVersion(\"" + version + "\")] class P { static void Main() { } }");

@@ -24,7 +24,7 @@ namespace SupportTool.Framework
 			bool bIsInstalled =
 				// File name,Description,File Version,Product Version,MD5,SHA-256,Digital Signatures,BA functional area
 				// IManAcrobatReader10.api,IManAcrobatReader10.api,,,8A8ACDD61938043F5F87B788F754C7AA,143F55CBEDD38FDCCDC31693B63D15B2C40BC137F1EEAAD4C39A90C7E9F13FCA,iManage Code Signing CA SHA2.14,Common - Shell
-				product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "IMANACROBATREADER10.API" && o.FileDescription == "IManAcrobatReader10.api" && o.SHA256 == "13C24720A30254F67516031AA38C27B8186933C32DC3A486078B5D595E03ED15");
+				product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "IMANACROBATREADER10.API" && o.FileDescription == "IManAcrobatReader10.api" && o.SHA256 == "143F55CBEDD38FDCCDC31693B63D15B2C40BC137F1EEAAD4C39A90C7E9F13FCA");
 
 			// This is only reached when the reader check passed, so only then does the report show
 			// this fix as installed or missing.

@@ -130,10 +130,8 @@ namespace SupportTool.Framework
         }
         internal static bool Has934CSAR2658(BaseProduct product)
         {
-            // Unlike the other checks, this one compares FileName directly rather than through
-            // Path.GetFileName. The null-conditional makes a null FileName compare unequal instead
-            // of throwing.
-            var result = product.Files.Any(o => o.FileName?.ToUpperInvariant() == "EMM.DLL" && o.FileDescription == "EMM for WorkSite (CSAR-2658)") || Has934CSAR2725(product) || Has934CSAR2676(product);
+            // The null-conditional makes a null FileName compare unequal instead of throwing.
+            var result = product.Files.Any(o => Path.GetFileName(o.FileName)?.ToUpperInvariant() == "EMM.DLL" && o.FileDescription == "EMM for WorkSite (CSAR-2658)") || Has934CSAR2725(product) || Has934CSAR2676(product);
             product.Csars.Add(new CsarInfo
             {
                 Number = "CSAR-2658",

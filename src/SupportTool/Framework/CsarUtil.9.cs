@@ -19,7 +19,7 @@ namespace SupportTool.Framework
 			bool bIsInstalled =
 				// File name,Description,File Version,Product Version,MD5,SHA-256,Digital Signatures,BA functional area
 				// DevComponents.DotNetBar2.dll,DevComponents.DotNetBar,12.1.0.0,,8EC0CA93D24E2B89AA95D9B37AB8E69F,BDDEA628F9733BA4E4437FD5D89B02A2AE6455CE967C38F5EAEA93D3B77C0E81,DigiCert SHA2 Assured ID Code Signing CA,iManage Work
-				product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "DEVCOMPONENTS.DOTNETBAR2.DLL" && o.FileDescription == "DevComponents.DotNetBar" && o.FileVersion == "12.1.0.1") &&
+				product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "DEVCOMPONENTS.DOTNETBAR2.DLL" && o.FileDescription == "DevComponents.DotNetBar" && o.FileVersion == "12.1.0.0") &&
 				// emm.dll,EMM for WorkSite CSAR-2037,8.5.3006.76,,F347FF30EB0D2CA66493C0E42A3F683F,8C2E62DCFF90AF065ADD87A34DD85878E3169B02752B527275E07CD8806AEFD5,iManage Code Signing CA SHA2.14,Email Management
 				product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "EMM.DLL" && o.FileDescription == "EMM for WorkSite CSAR-2037" && o.FileVersion == "8.5.3006.76") &&
 				// imanext.dll,WorkSite COM Extension Library (REABuild20141022),8.5.3006.93,,03CF292EBCD7727A35CFFF1CB714CEDC,8D7DA5A08DCA2192F4FE82A37F814881976D62A57FCF9968BAF1004FCFF3584E,iManage Code Signing CA SHA2.14,Task Pane

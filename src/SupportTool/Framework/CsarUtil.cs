@@ -93,9 +93,8 @@ namespace SupportTool.Framework
 
         internal static bool Has936CSAR2738(BaseProduct product)
         {
-            // Either Office add-in DLL is enough; the Office 2013 one must carry this hotfix's
-            // tag.
-            var flag = product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "WORKSITEOFFICE2007ADDINS.DLL" && o.FileDescription == "daldaTia Office 2007 Integration") || product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "WORKSITEOFFICE2013ADDINS.DLL" && o.FileDescription == "daldaTia Office Integration (CSAR-2738)");
+            // Either Office add-in DLL is enough; each must carry this hotfix's tag.
+            var flag = product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "WORKSITEOFFICE2007ADDINS.DLL" && o.FileDescription == "daldaTia Office 2007 Integration (CSAR-2738)") || product.Files.Any(o => Path.GetFileName(o.FileName).ToUpperInvariant() == "WORKSITEOFFICE2013ADDINS.DLL" && o.FileDescription == "daldaTia Office Integration (CSAR-2738)");
             product.Csars.Add(new CsarInfo
             {
                 Number = "CSAR-2738",
