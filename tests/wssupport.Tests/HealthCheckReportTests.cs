@@ -149,5 +149,11 @@ namespace wssupport.Tests
                 Assert.Equal("True", machine.RunExe(probe, "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "wssupport.exe") + "\"").Output.Trim());
             }
         }
+
+        [Fact]
+        public void MappedFoldersSettingRatesWhateverItsCase()
+        {
+            Assert.Equal(HealthCheckStatus.Yellow, HealthCheckUtil.CheckWork10ProcessMappedFoldersOnStartup("True").Status);
+        }
     }
 }

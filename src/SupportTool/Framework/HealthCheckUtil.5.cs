@@ -299,14 +299,12 @@ namespace SupportTool.Framework
                 CurrentValue = value.ToLower()
             };
 
-            // The comparisons use the string as passed, not the lowercased CurrentValue, and
-            // ordinal string equality is case-sensitive. So "False" matches none of the branches
-            // and falls through to Green.
-            if (value == health.GreenValue)
+            // The comparisons use the lowercased CurrentValue, so "True" rates as "true" does.
+            if (health.CurrentValue == health.GreenValue)
                 health.Status = HealthCheckStatus.Green;
-            else if (value == health.YellowValue)
+            else if (health.CurrentValue == health.YellowValue)
                 health.Status = HealthCheckStatus.Yellow;
-            else if (value == health.RedValue)
+            else if (health.CurrentValue == health.RedValue)
                 health.Status = HealthCheckStatus.Red;
             else
                 health.Status = HealthCheckStatus.Green;
