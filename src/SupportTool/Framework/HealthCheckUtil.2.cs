@@ -112,9 +112,8 @@ namespace SupportTool.Framework
 
             // The version blocks run in this order, and later blocks overwrite earlier ones. The
             // DC and 2017 blocks are separate if statements. The 2015, 11.0 and 10.0 blocks form
-            // one else-if chain, so at most one of those three applies. For example, with both a
-            // DC HKCU value and a 2015 policy value present, CustomRegistryKey ends on the 2015
-            // FeatureLockDown key while RegistryHive stays "HKCU".
+            // one else-if chain, so at most one of those three applies. A later policy block sets
+            // the hive back to "HKLM" with its FeatureLockDown key.
             if (acrobatDCPrivilegedCU && !acrobatDCPrivilegedPolicy)
             {
                 healthcheck.RegistryHive = "HKCU";
@@ -132,6 +131,7 @@ namespace SupportTool.Framework
             }
             else if (acrobat17_0PrivilegedPolicy)
             {
+                healthcheck.RegistryHive = "HKLM";
                 healthcheck.CustomRegistryKey = @"SOFTWARE\Policies\Adobe\Acrobat Reader\2017\FeatureLockDown";
             }
 
@@ -142,6 +142,7 @@ namespace SupportTool.Framework
             }
             else if (acrobat15_0PrivilegedPolicy)
             {
+                healthcheck.RegistryHive = "HKLM";
                 healthcheck.CustomRegistryKey = @"SOFTWARE\Policies\Adobe\Acrobat Reader\2015\FeatureLockDown";
             }
             else if (acrobat11_0PrivilegedCU && !acrobat11_0PrivilegedPolicy)
@@ -151,6 +152,7 @@ namespace SupportTool.Framework
             }
             else if (acrobat11_0PrivilegedPolicy)
             {
+                healthcheck.RegistryHive = "HKLM";
                 healthcheck.CustomRegistryKey = @"SOFTWARE\Policies\Adobe\Acrobat Reader\11.0\FeatureLockDown";
             }
             else if (acrobat10_0PrivilegedCU && !acrobat10_0PrivilegedPolicy)
@@ -160,11 +162,11 @@ namespace SupportTool.Framework
             }
             else if (acrobat10_0PrivilegedPolicy)
             {
+                healthcheck.RegistryHive = "HKLM";
                 healthcheck.CustomRegistryKey = @"SOFTWARE\Policies\Adobe\Acrobat Reader\10.0\FeatureLockDown";
             }
 
-            // RegistryHive becomes "HKCU" once any per-user branch matches, and it is never reset
-            // to "HKLM" by a later policy branch.
+            // RegistryHive is "HKCU" when the last block that matched was a per-user one.
             if (healthcheck.RegistryHive == "HKCU")
             {
                 return CurrentUserUInt32ValueCheck(healthcheck, HealthCheckStatus.Red);
