@@ -187,7 +187,7 @@ namespace SupportTool
                 Console.WriteLine("Generating Zip File");
                 // ".zip" is appended when missing, so "-zipname case1" produces case1.zip; the
                 // check ignores case, so "CASE.ZIP" is left as it is.
-                if (!settings.ZipFilename.EndsWith(".zip", StringComparison.CurrentCultureIgnoreCase))
+                if (!settings.ZipFilename.EndsWith(".zip", StringComparison.OrdinalIgnoreCase))
                 {
                     settings.ZipFilename += ".zip";
                 }
