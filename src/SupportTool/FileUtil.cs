@@ -24,7 +24,7 @@ namespace SupportTool
         internal static void WriteFile(StringBuilder sb, string filename)
         {
             // When the folder does not exist, nothing is written and no file appears.
-            if (!System.IO.Directory.Exists(Path.GetDirectoryName(filename)))
+            if (!System.IO.Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(filename))))
                 return;
 
             Char[] charArray = new Char[sb.Length];
@@ -88,7 +88,7 @@ namespace SupportTool
             {
                 try
                 {
-                    Process.Start(filename);
+                    Process.Start(filename)?.Dispose();
                     File.ReadAllText(filename);
                 }
                 catch (UnauthorizedAccessException)
