@@ -321,8 +321,8 @@ namespace SupportTool.Framework
 
         #region NetFramework 4.0 (x86)
         /// <summary>
-        /// This uses the same Release test as the other 4.x checks, with the lowest threshold in
-        /// the file. A machine that passes any of the checks above also passes this one.
+        /// 4.0 writes no Release value, so this reads Install, which 4.0 and every later 4.x build
+        /// set to 1. A machine that passes any of the checks above also passes this one.
         /// </summary>
         internal static void Net40x86(BaseProduct product)
         {
@@ -331,9 +331,9 @@ namespace SupportTool.Framework
                 Name = ".Net Framework 4.0 (x86)",
                 Download = "https://www.microsoft.com/en-us/download/details.aspx?id=17851"
             };
-            //30319
-            if (RegKeyUtil.HKLMExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", RegistryView.Registry32) && RegKeyUtil.HKLMValueExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Release", RegistryView.Registry32)
-                && RegKeyUtil.GetLocalMachineUInt32(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Release", RegistryView.Registry32) >= 30319)
+            //4.0 writes Install but no Release
+            if (RegKeyUtil.HKLMExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", RegistryView.Registry32) && RegKeyUtil.HKLMValueExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Install", RegistryView.Registry32)
+                && RegKeyUtil.GetLocalMachineUInt32(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Install", RegistryView.Registry32) == 1)
             {
                 prerequisite.IsInstalled = true;
             }
@@ -364,7 +364,7 @@ namespace SupportTool.Framework
 
         #region NetFramework 2.0 SP1 (x86)
         /// <summary>
-        /// The SP value under the v2.0.50727 key must be exactly 2.
+        /// The SP value under the v2.0.50727 key must be 1 or higher.
         /// </summary>
         internal static void Net20x86(BaseProduct product)
         {
@@ -374,7 +374,7 @@ namespace SupportTool.Framework
                 Download = "https://www.microsoft.com/en-us/download/details.aspx?id=16614"
             };
             if (RegKeyUtil.HKLMExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v2.0.50727", RegistryView.Registry32) && RegKeyUtil.HKLMValueExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v2.0.50727", "SP", RegistryView.Registry32)
-                && RegKeyUtil.GetLocalMachineUInt32(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v2.0.50727", "SP", RegistryView.Registry32) == 2)
+                && RegKeyUtil.GetLocalMachineUInt32(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v2.0.50727", "SP", RegistryView.Registry32) >= 1)
             {
                 prerequisite.IsInstalled = true;
             }
@@ -795,7 +795,7 @@ namespace SupportTool.Framework
 
         #region NetFramework 4.0 (x64)
         /// <summary>
-        /// This uses the lowest threshold of the 4.x checks in the 64-bit view, so any machine that
+        /// Install is 1 for 4.0 and every later 4.x build in the 64-bit view, so any machine that
         /// passes another 4.x check passes this one.
         /// </summary>
         internal static void Net40x64(BaseProduct product)
@@ -805,9 +805,9 @@ namespace SupportTool.Framework
                 Name = ".Net Framework 4.0 (x64)",
                 Download = "https://www.microsoft.com/en-us/download/details.aspx?id=17851"
             };
-            //30319
-            if (RegKeyUtil.HKLMExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", RegistryView.Registry64) && RegKeyUtil.HKLMValueExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Release", RegistryView.Registry64)
-                && RegKeyUtil.GetLocalMachineUInt32(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Release", RegistryView.Registry64) >= 30319)
+            //4.0 writes Install but no Release
+            if (RegKeyUtil.HKLMExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", RegistryView.Registry64) && RegKeyUtil.HKLMValueExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Install", RegistryView.Registry64)
+                && RegKeyUtil.GetLocalMachineUInt32(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Install", RegistryView.Registry64) == 1)
             {
                 prerequisite.IsInstalled = true;
             }
@@ -837,7 +837,7 @@ namespace SupportTool.Framework
 
         #region NetFramework 2.0 SP1 (x64)
         /// <summary>
-        /// SP must equal exactly 2 under the v2.0.50727 key in the 64-bit view.
+        /// SP must be 1 or higher under the v2.0.50727 key in the 64-bit view.
         /// </summary>
         internal static void Net20x64(BaseProduct product)
         {
@@ -847,7 +847,7 @@ namespace SupportTool.Framework
                 Download = "https://www.microsoft.com/en-us/download/details.aspx?id=6041"
             };
             if (RegKeyUtil.HKLMExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v2.0.50727", RegistryView.Registry64) && RegKeyUtil.HKLMValueExists(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v2.0.50727", "SP", RegistryView.Registry64)
-                && RegKeyUtil.GetLocalMachineUInt32(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v2.0.50727", "SP", RegistryView.Registry64) == 2)
+                && RegKeyUtil.GetLocalMachineUInt32(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v2.0.50727", "SP", RegistryView.Registry64) >= 1)
             {
                 prerequisite.IsInstalled = true;
             }
