@@ -60,7 +60,7 @@ namespace SupportToolLib.Models.v2
                         RegKeyUtil.GetLocalMachineString("Software\\Interwoven\\WorkSite\\imEMSSvc", "Service Path",
                             RegistryView.Registry32)))
             {
-                InstallPath = Path.GetDirectoryName(RegKeyUtil.GetLocalMachineString("Software\\Interwoven\\WorkSite\\imEMSSvc", "Install Path",
+                InstallPath = Path.GetDirectoryName(RegKeyUtil.GetLocalMachineString("Software\\Interwoven\\WorkSite\\imEMSSvc", "Service Path",
                         RegistryView.Registry32));
                 IsInstalled = true;
                 var versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(InstallPath, "imEMSSvc.exe"));
