@@ -172,13 +172,14 @@ namespace SupportToolLib.Models.v2
         public override void CheckPrerequisites()
         {
             WorkSiteUtil.PrintLine("\t\tChecking " + this.Name + " Prerequisites", this._settings.IsVerbose);
-            var version = System.Version.Parse(this.Version);
+            // Version is unset when imdmssvc.dll was not found; the Java check is then skipped.
+            System.Version.TryParse(this.Version, out var version);
 
             // Redis is checked for every version.
             PrerequisitesUtil.Redis(this);
 
             // Java required prior to 10.2.2 ISE
-            if (version < System.Version.Parse("10.2.2.0"))
+            if (version != null && version < System.Version.Parse("10.2.2.0"))
             {
                 PrerequisitesUtil.JavaJre8(this);
             }
