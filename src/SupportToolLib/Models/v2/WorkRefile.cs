@@ -109,11 +109,11 @@ namespace SupportToolLib.Models.v2
 
 			var lstLogs = new List<LogInfo>();
 
-			// Log folder comes from the Log File Path value; an absent value returns null or empty
-			// and the Remove on the next line then throws.
+			// Log folder comes from the Log File Path value; an absent value, or one with no
+			// backslash, leaves an empty location, from which nothing is gathered.
 			var serviceLogLocation = GetLocalMachineString(@"SOFTWARE\Interwoven\WorkSite\imRefileSvc", "Log File Path", platform);
 			// Drops the file name, e.g. D:\logs\refile.log gives D:\logs.
-			serviceLogLocation = serviceLogLocation.Remove(serviceLogLocation.LastIndexOf('\\'));
+			serviceLogLocation = serviceLogLocation.Substring(0, Math.Max(serviceLogLocation.LastIndexOf('\\'), 0));
 			// Three patterns share one source and target folder; they differ only in LogName.
 			lstLogs.Add(new LogInfo
 			{
