@@ -59,10 +59,10 @@ namespace SupportToolLib.Models.v2
                         "index.html"))
                         .SkipWhile(line => !line.Contains("<!-- version: "))
                         .FirstOrDefault();
-                // Index 14 is the length of "<!-- version: ", so "<!-- version: 10.2.1 built on
-                // ..." yields "10.2.1". The line is assumed to start with the marker, and a line
-                // without " built on" makes IndexOf return -1 and Substring throw.
-                Version = indexFile?.Substring(14, indexFile.IndexOf(" built on") - 14);
+                // 14 is the length of "<!-- version: "; the version runs from there to the next
+                // space, so "<!-- version: 10.2.1 built on ..." yields "10.2.1" wherever the marker
+                // sits in the line.
+                Version = indexFile?.Substring(indexFile.IndexOf("<!-- version: ") + 14).Split(' ')[0];
                 // Platform is always reported as x64 for this product.
                 Platform = Bitness.x64;
             }
