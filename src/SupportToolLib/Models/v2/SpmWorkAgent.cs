@@ -60,8 +60,10 @@ namespace SupportToolLib.Models.v2
             if (spmagentJars.Length > 0)
             {//.\blocks-agents-2.0.9-spm-releases-v13.1.3.0.jar
               var verStringIndex = Path.GetFileNameWithoutExtension(spmagentJars[0]).Replace("blocks-agents-", "");
-              // Everything from "-spm-releases-" on is dropped, so the example gives "2.0.9".
-              verStringIndex = verStringIndex.Remove(verStringIndex.IndexOf("-spm-releases-"));
+              // Everything from "-spm-releases-" on is dropped, so the example gives "2.0.9"; a
+              // name without it is kept whole.
+              if (verStringIndex.Contains("-spm-releases-"))
+                verStringIndex = verStringIndex.Remove(verStringIndex.IndexOf("-spm-releases-"));
               Version = verStringIndex;
             }
           }
