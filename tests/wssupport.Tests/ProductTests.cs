@@ -163,6 +163,34 @@ namespace wssupport.Tests
             }
         }
 
+        [Fact]
+        public void ServerProductsWithoutOptionalPartsAreGatheredWithTheirVersions()
+        {
+            using (var machine = new StandInMachine())
+            {
+                string wcse = Pe(machine, "wcse/imEMSSvc.exe", "Exchange", "9.0.1.5");
+                machine.SetValue("HKLM", @"Software\Interwoven\WorkSite\imEMSSvc", "Service Path", wcse);
+                machine.WriteFile("msh/apache/bin/httpd.exe", "MZ");
+                machine.WriteFile("msh/apache/logs/error.log", "log");
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\Worksite\8.0\MSH", "INSTALL_ROOT", Path.Combine(machine.Root, "msh"));
+                machine.WriteFile("refile/imRefileSvc.exe", "MZ");
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\imRefileSvc", "Config File Path", machine.WriteFile("refile/refile.yml", "yml"));
+                machine.WriteFile("ww/WorkWebServer/workwebserver.wsgi", "wsgi");
+                machine.WriteFile("ww/WorkWebServer/venv/Lib/site-packages/workclient/static/index.html", "<html>\n    <head><!-- version: 10.3.2 --></head>");
+                machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Control\Session Manager\Environment", "WORKSITE_HOME", Path.Combine(machine.Root, "ww"));
+                machine.WriteFile("spm/blocks-agents-2.1.0.jar", "jar");
+                machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Services\daldatia-agent-Work", "ImagePath", "\"" + machine.WriteFile("spm/agent.exe", "MZ") + "\" //RS");
+
+                string output = machine.Run("-nozip").Output;
+                Assert.True(File.Exists(Path.Combine(machine.SupportPath, "Micro Services Hub", "Logs", "error.log")), output);
+                var products = XmlUtil.DeserializeAndDecompress<Configuration>(Path.Combine(machine.SupportPath, "support.ws")).Products.ToDictionary(o => o.Name);
+                Assert.Equal(Path.Combine(machine.Root, "wcse") + " 9.0.1.5", products["Communications Server for Exchange"].InstallPath + " " + products["Communications Server for Exchange"].Version);
+                Assert.Equal("10.2.0.0", products["Work Refile Service"].Version);
+                Assert.Equal("10.3.2", products["Work Web"].Version);
+                Assert.Equal("2.1.0", products["SPM Work Agent"].Version);
+            }
+        }
+
         [Theory]
         [InlineData("\"/opt/a b/svc.exe\" -service", "/opt/a b/svc.exe")]
         [InlineData("/opt/ab/svc.EXE -k run", "/opt/ab/svc.EXE")]
