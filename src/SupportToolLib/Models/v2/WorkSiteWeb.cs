@@ -86,10 +86,9 @@ namespace SupportToolLib.Models.v2
                     RegKeyUtil.GetLocalMachineString("Software\\Interwoven\\WorkSite\\8.0\\Web Components",
                         "InstallPath",
                         RegistryView.Registry32);
-                // The text is cut at the last backslash, so "C:\Web\Components\" becomes
-                // "C:\Web\Components" and "C:\Web\Components" becomes "C:\Web". A value with no
-                // backslash makes LastIndexOf return -1, and Remove then throws.
-                InstallPath = tempStr.Remove(tempStr.LastIndexOf('\\'));
+                // A trailing backslash is trimmed, so "C:\Web\Components\" and "C:\Web\Components"
+                // both become "C:\Web\Components".
+                InstallPath = tempStr.TrimEnd('\\');
                 IsInstalled = true;
                 var info =
                     FileVersionInfo.GetVersionInfo(Path.Combine(InstallPath, "bin\\iManage.WorkSite.Web.dll"));
