@@ -50,8 +50,8 @@ namespace SupportToolLib.Models.v2
                     // only take it a directory up, otherwise we will capture the bin directory
                     InstallPath = Directory.GetParent(Path.GetDirectoryName(imagePath)).ToString();
                     IsInstalled = true;
-                    // The version comes from /root/version in serverconfig.xml under InstallPath.
-                    // If that file is missing, Load throws and the error leaves this method.
+                    // The version comes from /root/version in serverconfig.xml under InstallPath,
+                    // and is empty when that file is missing.
                     Version = GetVersion(InstallPath + @"\ravn-pipeline\conf\serverconfig.xml");
                     // The install is always recorded as 64-bit, so GetRegistry will read the
                     // 64-bit view.
@@ -83,12 +83,12 @@ namespace SupportToolLib.Models.v2
         }
 
         /// <summary>
-        /// Returns an empty string for a blank path or a missing version node. Any load or parse
-        /// failure is thrown.
+        /// Returns an empty string for a blank path, a missing file or a missing version node. Any
+        /// load or parse failure is thrown.
         /// </summary>
         private string GetVersion(string path)
         {
-            if (!string.IsNullOrWhiteSpace(path))
+            if (!string.IsNullOrWhiteSpace(path) && File.Exists(path))
             {
                 // With a null resolver, external entities and DTDs in the config file are not
                 // fetched.
