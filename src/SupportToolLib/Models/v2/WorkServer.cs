@@ -528,9 +528,9 @@ namespace SupportToolLib.Models.v2
                 System.Version iVersion = System.Version.Parse(Version);
                 if (Platform == Bitness.x86)
                 {
-                    if (iVersion > System.Version.Parse("9.1.0.0"))
+                    if (iVersion >= System.Version.Parse("9.1.0.0"))
                     {
-                        // This x86 branch checks the x64 runtimes for versions above 9.1.
+                        // This x86 branch checks the x64 runtimes for 9.1 and above.
                         PrerequisitesUtil.MSVisualCPP2005SP1x64(this);
                         PrerequisitesUtil.MSVisualCPP2013x64(this);
                     }
@@ -542,13 +542,13 @@ namespace SupportToolLib.Models.v2
                 }
                 else if (Platform == Bitness.x64)
                 {
-                    if (iVersion > System.Version.Parse("9.1.0.0") && iVersion < System.Version.Parse("9.4.0.0"))
+                    if (iVersion >= System.Version.Parse("9.1.0.0") && iVersion < System.Version.Parse("9.4.0.0"))
                     {
                         PrerequisitesUtil.MSVisualCPP2005SP1x64(this);
                         PrerequisitesUtil.MSVisualCPP2013x64(this);
                         PrerequisitesUtil.Python27(this);
                     }
-                    else if (iVersion > System.Version.Parse("9.4.0.0") && iVersion < System.Version.Parse("10.0.1.0"))
+                    else if (iVersion >= System.Version.Parse("9.4.0.0") && iVersion < System.Version.Parse("10.0.1.0"))
                     {
                         PrerequisitesUtil.MSVisualCPP2005SP1x64(this);
                         PrerequisitesUtil.MSVisualCPP2008SP1x64(this);
@@ -557,7 +557,7 @@ namespace SupportToolLib.Models.v2
                         PrerequisitesUtil.Python27(this);
                         PrerequisitesUtil.Redis(this);
                     }
-                    else if (iVersion > System.Version.Parse("10.0.1.0") && iVersion < System.Version.Parse("10.1.2.0"))
+                    else if (iVersion >= System.Version.Parse("10.0.1.0") && iVersion < System.Version.Parse("10.1.2.0"))
                     {
                         PrerequisitesUtil.MSVisualCPP2008SP1x64(this);
                         PrerequisitesUtil.MSVisualCPP2008SP1x86(this);
@@ -565,7 +565,7 @@ namespace SupportToolLib.Models.v2
                         PrerequisitesUtil.Python27(this);
                         PrerequisitesUtil.Redis(this);
                     }
-                    else if (iVersion > System.Version.Parse("10.1.2.0") && iVersion < System.Version.Parse("10.2.1.0"))
+                    else if (iVersion >= System.Version.Parse("10.1.2.0") && iVersion < System.Version.Parse("10.2.1.0"))
                     {
                         PrerequisitesUtil.MSVisualCPP2008SP1x64(this);
                         PrerequisitesUtil.MSVisualCPP2008SP1x86(this);
