@@ -169,7 +169,7 @@ namespace SupportToolLib.Models.v2
                                     if (File.Exists(rename))
                                     {
                                         FileInfo fi = new FileInfo(rename);
-                                        string renamed = rename + fi.LastWriteTime.ToString("MM-dd-yyyy-hh.mm.ss.ff");
+                                        string renamed = rename + fi.LastWriteTime.ToString("MM-dd-yyyy-HH.mm.ss.ff");
                                         if (File.Exists(renamed))
                                         {
                                             File.Delete(renamed);

@@ -263,13 +263,13 @@ namespace SupportToolLib.Models.v2
                                     var destFile = Path.Combine(Path.Combine(supportPath, log.FolderName), tempFileName);
 
                                     // A file that already exists in the destination is renamed by
-                                    // appending its last-write time in 12-hour form, with no AM/PM
-                                    // marker. An older file already stored under that name is
+                                    // appending its last-write time in 24-hour form, so AM and PM
+                                    // copies differ. An older file already stored under that name is
                                     // deleted, so the fresh copy can take the plain name.
                                     if (File.Exists(destFile))
                                     {
                                         var prevLog = new FileInfo(destFile);
-                                        var newName = destFile + prevLog.LastWriteTime.ToString("MM-dd-yyyy-hh.mm.ss.ff");
+                                        var newName = destFile + prevLog.LastWriteTime.ToString("MM-dd-yyyy-HH.mm.ss.ff");
                                         if (File.Exists(newName))
                                         {
                                             File.Delete(newName);
