@@ -163,6 +163,13 @@ namespace wssupport.Tests
             }
         }
 
+        [Fact]
+        public void CsarsAndPrerequisitesWithNullFieldsHashAsTheyCompare()
+        {
+            Assert.Single(new[] { new CsarInfo { Number = "CSAR-1" }, new CsarInfo { Number = "CSAR-1" } }.Distinct());
+            Assert.Single(new[] { new Prerequisite { Name = ".NET" }, new Prerequisite { Name = ".NET" } }.Distinct());
+        }
+
         [Theory]
         [InlineData("\"/opt/a b/svc.exe\" -service", "/opt/a b/svc.exe")]
         [InlineData("/opt/ab/svc.EXE -k run", "/opt/ab/svc.EXE")]

@@ -33,9 +33,8 @@ namespace SupportToolLib.Models.v2
 
 		public override int GetHashCode()
 		{
-			// Throws NullReferenceException if Summary, Number or Link is null. Equals treats null
-			// fields as equal, so hashing them fails where comparing them does not.
-			return unchecked(((17 * 23 + Summary.GetHashCode()) * 23 + Number.GetHashCode()) * 23 + Link.GetHashCode()) * 23 + IsPublic.GetHashCode();
+			// A null Summary, Number or Link hashes as 0, as Equals treats null fields as equal.
+			return unchecked(((17 * 23 + (Summary?.GetHashCode() ?? 0)) * 23 + (Number?.GetHashCode() ?? 0)) * 23 + (Link?.GetHashCode() ?? 0)) * 23 + IsPublic.GetHashCode();
 		}
 	}
 }

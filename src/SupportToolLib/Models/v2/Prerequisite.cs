@@ -22,14 +22,14 @@ namespace SupportToolLib.Models.v2
         }
 
         /// <summary>
-        /// Combines the same three fields Equals compares, so equal objects hash alike; Name or
-        /// Download being null throws here.
+        /// Combines the same three fields Equals compares, so equal objects hash alike; a null
+        /// Name or Download hashes as 0.
         /// </summary>
         public override int GetHashCode()
         {
             int hash = 17;
-            hash = hash * 23 + Name.GetHashCode();
-            hash = hash * 23 + Download.GetHashCode();
+            hash = hash * 23 + (Name?.GetHashCode() ?? 0);
+            hash = hash * 23 + (Download?.GetHashCode() ?? 0);
             hash = hash * 23 + IsInstalled.GetHashCode();
             return hash;
         }
