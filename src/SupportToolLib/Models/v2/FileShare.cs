@@ -111,8 +111,6 @@ namespace SupportToolLib.Models.v2
                 RegistryBitness = fileShareHighestBitness
             });
             
-            // DmsSettings.config is always looked up through the 64-bit view, regardless of the
-            // detected bitness.
             logInfoList.Add(new LogInfo
             {
                 Message = "WorkSite FileShare Logs",
@@ -123,7 +121,7 @@ namespace SupportToolLib.Models.v2
                 LogName = "DmsSettings.config",
                 DisplayMessage = false,
                 SearchOption = SearchOption.TopDirectoryOnly,
-                RegistryBitness = RegistryView.Registry64
+                RegistryBitness = fileShareHighestBitness
             });
             
             GetLogInfo(logInfoList, _settings.SupportPath, _settings.filesCopied, _settings.directoryCreated);
