@@ -164,6 +164,46 @@ namespace wssupport.Tests
         }
 
         [Fact]
+        public void ServicesWithoutJobsTasksOrReleaseJarsAreGathered()
+        {
+            using (var machine = new StandInMachine())
+            {
+                Func<string, string, string> service = (name, exe) =>
+                {
+                    machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Services\" + name, "ImagePath", "\"" + machine.WriteFile(exe, "MZ") + "\" run");
+                    return Path.Combine(machine.SupportPath, name);
+                };
+                service("ravn-manage", "manage/bin/svc.exe");
+                machine.WriteFile("manage/webapps/ravn-manage/META-INF/maven/com.ravn/ravn-manage-webapp/pom.xml",
+                    "<project xmlns=\"http://maven.apache.org/POM/4.0.0\"><parent><version>4.2.1</version></parent></project>");
+                // No job has run and no task is set up yet, so logs\jobs and tasks do not exist.
+                service("ravn-pipeline", "pipeline/bin/svc.exe");
+                machine.WriteFile("pipeline/ravn-pipeline/conf/serverconfig.xml", "<root><version>3.1.0</version></root>");
+                machine.WriteFile("pipeline/ravn-pipeline/logs/server/server.log", "log");
+                service("ravn-reconciliation", "recon/bin/svc.exe");
+                machine.WriteFile("recon/logs/recon.log", "log");
+                // Jars named without the "-spm-releases-" part.
+                service("daldatia-spm", "spm/svc.exe");
+                machine.WriteFile("spm/blocks-server-2.0.9.jar", "jar");
+                service("daldatia-agent-IRM", "irmagent/svc.exe");
+                machine.WriteFile("irmagent/blocks-agents-2.0.8.jar", "jar");
+                // The clustering service's log path names a plain folder.
+                machine.WriteFile("cluster/imFmaSvc.exe", "MZ");
+                machine.WriteFile("cluster/logs/imFmaSvc.log", "log");
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\imFmaSvc", "Service Path", machine.Root + @"\cluster\imFmaSvc.exe");
+                machine.SetValue("HKLM", @"SOFTWARE\Interwoven\WorkSite\imFmaSvc", "Log File Path", machine.Root + @"\cluster\logs");
+
+                string output = machine.Run("-nozip").Output;
+                Assert.All(new[] { "Ravn Pipeline/logs/server/server.log", "Ravn Reconciliation Tool/logs/recon.log", "Work Clustering Service/Logs/imFmaSvc.log" },
+                    o => Assert.True(File.Exists(Path.Combine(machine.SupportPath, o)), o + output));
+                var versions = XmlUtil.DeserializeAndDecompress<Configuration>(Path.Combine(machine.SupportPath, "support.ws")).Products.ToDictionary(o => o.Name, o => o.Version);
+                Assert.Equal("4.2.1", versions["Ravn Manage"]);
+                Assert.Equal("2.0.9", versions["SPM Server"]);
+                Assert.Equal("2.0.8", versions["SPM IRM Agent"]);
+            }
+        }
+
+        [Fact]
         public void CsarsAndPrerequisitesWithNullFieldsHashAsTheyCompare()
         {
             Assert.Single(new[] { new CsarInfo { Number = "CSAR-1" }, new CsarInfo { Number = "CSAR-1" } }.Distinct());

@@ -103,9 +103,9 @@ namespace SupportToolLib.Models.v2
                 // With no resolver, external DTDs and entities in the file are not fetched.
                 var xmlDoc = new XmlDocument { XmlResolver = null };
                 xmlDoc.Load(path);
-                // The XPath has no namespace, so it only matches a POM whose elements carry no
-                // default XML namespace.
-                XmlNode versionNode = xmlDoc.SelectSingleNode("/project/parent/version");
+                // Matching by local name finds the node with or without the POM's default XML
+                // namespace.
+                XmlNode versionNode = xmlDoc.SelectSingleNode("/*[local-name()='project']/*[local-name()='parent']/*[local-name()='version']");
                 if (versionNode == null)
                 {
                     return string.Empty;

@@ -168,9 +168,9 @@ namespace SupportToolLib.Models.v2
                 DisplayMessage = false,
                 SearchOption = SearchOption.TopDirectoryOnly
             });
-            // GetDirectories throws if logs\jobs does not exist, so a missing folder aborts log
-            // collection before anything is copied.
-            var directories = Directory.GetDirectories(Path.Combine(InstallPath, @"ravn-pipeline\logs\jobs\"));
+            // A missing logs\jobs folder, as before any job has run, gives no job folders.
+            var jobsFolder = Path.Combine(InstallPath, @"ravn-pipeline\logs\jobs\");
+            var directories = Directory.Exists(jobsFolder) ? Directory.GetDirectories(jobsFolder) : new string[0];
             foreach (var directory in directories)
             {
                 // Each job folder becomes its own subfolder, searched recursively. For example,

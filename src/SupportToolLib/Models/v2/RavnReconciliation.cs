@@ -123,9 +123,9 @@ namespace SupportToolLib.Models.v2
                 DisplayMessage = false,
                 SearchOption = SearchOption.TopDirectoryOnly
             });
-            // GetDirectories throws if the tasks folder does not exist, and that stops log
-            // collection for this product.
-            var directories = Directory.GetDirectories(Path.Combine(InstallPath, @"tasks\"));
+            // A missing tasks folder, as before any task is configured, gives no task folders.
+            var tasksFolder = Path.Combine(InstallPath, @"tasks\");
+            var directories = Directory.Exists(tasksFolder) ? Directory.GetDirectories(tasksFolder) : new string[0];
             foreach (var directory in directories)
             {
                 // Each task folder has two entries, taskConfig.json and state, which are searched

@@ -57,10 +57,11 @@ namespace SupportToolLib.Models.v2
             var spmServerJars = Directory.GetFiles(InstallPath, "blocks-server-*.jar");
             if (spmServerJars.Length > 0)
             {
-              // Only the first matching jar is used; "blocks-server-" is stripped and everything
-              // from "-spm-releases-" on is cut, leaving the version, for example "2.0.9".
+              // Only the first matching jar is used; "blocks-server-" is stripped and anything from
+              // "-spm-releases-" on is cut, leaving the version, for example "2.0.9".
               var verStringIndex = Path.GetFileNameWithoutExtension(spmServerJars[0]).Replace("blocks-server-", "");
-              verStringIndex = verStringIndex.Remove(verStringIndex.IndexOf("-spm-releases-"));
+              if (verStringIndex.IndexOf("-spm-releases-") >= 0)
+                verStringIndex = verStringIndex.Remove(verStringIndex.IndexOf("-spm-releases-"));
 
               Version = verStringIndex;
             }

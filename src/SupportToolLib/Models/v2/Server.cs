@@ -220,9 +220,9 @@ namespace SupportToolLib.Models.v2
                     {
                         // With no LogName, the file name is derived from the path, with "??"
                         // inserted before its extension. For example, "C:\L\app.log" gives
-                        // "app??.log", which matches app01.log. This assumes the path contains a
-                        // dot.
-                        fileName = filePath.Insert(filePath.LastIndexOf('.'), "??").Substring(filePath.LastIndexOf('\\') + 1);
+                        // "app??.log", which matches app01.log. A path whose last part has no
+                        // dot, such as a plain folder, takes every file.
+                        fileName = filePath.LastIndexOf('.') > filePath.LastIndexOf('\\') ? filePath.Insert(filePath.LastIndexOf('.'), "??").Substring(filePath.LastIndexOf('\\') + 1) : "*";
                     }
                     else
                     {

@@ -64,7 +64,8 @@ namespace SupportToolLib.Models.v2
             if (spmagentJars.Length > 0)
             {
               var verStringIndex = Path.GetFileNameWithoutExtension(spmagentJars[0]).Replace("blocks-agents-", "");
-              verStringIndex = verStringIndex.Remove(verStringIndex.IndexOf("-spm-releases-"));
+              if (verStringIndex.IndexOf("-spm-releases-") >= 0)
+                verStringIndex = verStringIndex.Remove(verStringIndex.IndexOf("-spm-releases-"));
               Version = verStringIndex;
             }
           }
