@@ -56,9 +56,8 @@ namespace SupportToolLib.Models.v2
           InstallPath = Directory.GetParent(Path.GetDirectoryName(imgPath)).ToString();//Should be one above Com-FW folder
           IsInstalled = true;
           
-            // The lib folder is read without an existence check, so detection expects it to be
-            // present under the install root.
-            var CoreJars = Directory.GetFiles(Path.Combine(InstallPath, "lib"), "core-engine-*.jar");
+            // A missing lib folder under the install root leaves the version unset.
+            var CoreJars = Directory.Exists(Path.Combine(InstallPath, "lib")) ? Directory.GetFiles(Path.Combine(InstallPath, "lib"), "core-engine-*.jar") : new string[0];
             if (CoreJars.Length > 0)
             {//core-engine-3.0.0-beta7
               // Only the prefix is stripped; any suffix stays, so "core-engine-3.0.0-beta7" gives

@@ -61,9 +61,8 @@ namespace SupportToolLib.Models.v2
                 {
                     InstallPath = Path.GetDirectoryName(RegistryImagePath);
                     IsInstalled = true;
-                    // Throws if the lib folder is missing, because Directory.GetFiles needs an
-                    // existing directory.
-                    string[] fpaths = Directory.GetFiles(Path.Combine(InstallPath, @"lib"), @"com.ravn.connect.connect-*-sans-externalized.jar");		
+                    // A missing lib folder leaves the version unset.
+                    string[] fpaths = Directory.Exists(Path.Combine(InstallPath, @"lib")) ? Directory.GetFiles(Path.Combine(InstallPath, @"lib"), @"com.ravn.connect.connect-*-sans-externalized.jar") : new string[0];		
 		            if (fpaths.Length > 0)
 		            {				
 			            // The version is whatever the first matching jar name holds between the

@@ -59,8 +59,8 @@ namespace SupportToolLib.Models.v2
                     // The install root is one level above the executable's folder.
                     InstallPath = Directory.GetParent(parentDir).ToString();
                     IsInstalled = true;
-                    // Throws if the lib folder under the install root is missing.
-                    string[] fpaths = Directory.GetFiles(Path.Combine(InstallPath, @"lib"), @"ravn-manage-proxy-server-*.jar");		
+                    // A missing lib folder under the install root leaves the version unset.
+                    string[] fpaths = Directory.Exists(Path.Combine(InstallPath, @"lib")) ? Directory.GetFiles(Path.Combine(InstallPath, @"lib"), @"ravn-manage-proxy-server-*.jar") : new string[0];		
 		            if (fpaths.Length > 0)
 		            {				
 			            // The version is the jar name with the prefix removed, for example

@@ -43,7 +43,7 @@ namespace SupportToolLib.Models.v2
                     InstallPath = Directory.GetParent(Path.GetDirectoryName(imagePath)).ToString();
                     IsInstalled = true;
                     // get version information from the jar
-                    var jarfiles = Directory.GetFiles(Path.Combine(InstallPath, "lib"), "ravn-preview-server-*.jar");
+                    var jarfiles = Directory.Exists(Path.Combine(InstallPath, "lib")) ? Directory.GetFiles(Path.Combine(InstallPath, "lib"), "ravn-preview-server-*.jar") : new string[0];
                     if (jarfiles.Length > 0)
                     {
                         var basefile = Path.GetFileNameWithoutExtension(jarfiles[0]);

@@ -48,7 +48,7 @@ namespace SupportToolLib.Models.v2
                             RegistryView.Registry64), "RAVN-Security-Server");
                 IsInstalled = true;
                 // get version information from the jar
-                var jarfiles = Directory.GetFiles(Path.Combine(InstallPath, "lib"), "security-server-*.jar");
+                var jarfiles = Directory.Exists(Path.Combine(InstallPath, "lib")) ? Directory.GetFiles(Path.Combine(InstallPath, "lib"), "security-server-*.jar") : new string[0];
                 if (jarfiles.Length > 0)
                 {
                     var basefile = Path.GetFileNameWithoutExtension(jarfiles[0]);
