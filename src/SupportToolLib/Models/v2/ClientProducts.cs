@@ -167,7 +167,7 @@ namespace SupportToolLib.Models.v2
                      {
                          Message = "OffSite Logs",
                          Type = LogType.Folder,
-                         Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Jaldenex\\WorkSite\\OffsiteRepository\\temp"),
+                         Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Jaldenex\\WorkSite\\OffSite Repository\\temp"),
                          FolderName = Name,
                          LogName = "Offsitelog.*",
                          DisplayMessage = true,
