@@ -45,8 +45,8 @@ namespace SupportToolLib.Models.v2
                     InstallPath = Directory.GetParent(Path.GetDirectoryName(imagePath)).ToString();
                     IsInstalled = true;
                     // get version information from the jar
-                    var jarfiles = Directory.GetFiles(Path.Combine(InstallPath, "lib"),
-                        "reconciliation-server-*.jar");
+                    var jarfiles = Directory.Exists(Path.Combine(InstallPath, "lib")) ? Directory.GetFiles(Path.Combine(InstallPath, "lib"),
+                        "reconciliation-server-*.jar") : new string[0];
                     if (jarfiles.Length > 0)
                     {
                         var basefile = Path.GetFileNameWithoutExtension(jarfiles[0]);
@@ -123,9 +123,9 @@ namespace SupportToolLib.Models.v2
                 DisplayMessage = false,
                 SearchOption = SearchOption.TopDirectoryOnly
             });
-            // GetDirectories throws if the tasks folder does not exist, and that stops log
-            // collection for this product.
-            var directories = Directory.GetDirectories(Path.Combine(InstallPath, @"tasks\"));
+            // A missing tasks folder, as before any task is configured, gives no task folders.
+            var tasksFolder = Path.Combine(InstallPath, @"tasks\");
+            var directories = Directory.Exists(tasksFolder) ? Directory.GetDirectories(tasksFolder) : new string[0];
             foreach (var directory in directories)
             {
                 // Each task folder has two entries, taskConfig.json and state, which are searched
