@@ -184,6 +184,8 @@ namespace wssupport.Tests
                 machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Control\Session Manager\Environment", "WORKSITE_HOME", Path.Combine(machine.Root, "ww"));
                 machine.WriteFile("spm/blocks-agents-2.1.0.jar", "jar");
                 machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Services\daldatia-agent-Work", "ImagePath", "\"" + machine.WriteFile("spm/agent.exe", "MZ") + "\" //RS");
+                // Ravn Manage without its pom.xml.
+                machine.SetValue("HKLM", @"SYSTEM\CurrentControlSet\Services\ravn-manage", "ImagePath", machine.WriteFile("manage/bin/svc.exe", "MZ"));
 
                 string output = machine.Run("-nozip").Output;
                 Assert.True(File.Exists(Path.Combine(machine.SupportPath, "Micro Services Hub", "Logs", "error.log")), output);
@@ -192,6 +194,7 @@ namespace wssupport.Tests
                 Assert.Equal("10.2.0.0", products["Work Refile Service"].Version);
                 Assert.Equal("10.3.2", products["Work Web"].Version);
                 Assert.Equal("2.1.0", products["SPM Work Agent"].Version);
+                Assert.Equal("", products["Ravn Manage"].Version);
             }
         }
 

@@ -61,8 +61,8 @@ namespace SupportToolLib.Models.v2
                     // "C:\X\bin\svc.exe" gives "C:\X".
                     InstallPath = Directory.GetParent(parentDir).ToString();
                     IsInstalled = true;
-                    // Throws if pom.xml is missing or is not valid XML, because the load is not
-                    // guarded.
+                    // Empty when pom.xml is missing; throws if it is not valid XML, because the
+                    // load is not guarded.
                     Version = GetVersion(InstallPath + @"\webapps\ravn-manage\META-INF\maven\com.ravn\ravn-manage-webapp\pom.xml");                
                     // Always 64-bit here, so GetRegistry reads the 64-bit registry view.
                     Platform = Bitness.x64;
@@ -93,12 +93,12 @@ namespace SupportToolLib.Models.v2
         }
 
         /// <summary>
-        /// Reads the parent version from a Maven POM. Gives an empty string for a blank path or a
-        /// missing node.
+        /// Reads the parent version from a Maven POM. Gives an empty string for a blank path, a
+        /// missing file or a missing node.
         /// </summary>
         private string GetVersion(string path)
         {
-            if (!string.IsNullOrWhiteSpace(path))
+            if (!string.IsNullOrWhiteSpace(path) && File.Exists(path))
             {
                 // With no resolver, external DTDs and entities in the file are not fetched.
                 var xmlDoc = new XmlDocument { XmlResolver = null };
