@@ -62,7 +62,7 @@ namespace SupportToolLib.Models.v2
               var verStringIndex = Path.GetFileNameWithoutExtension(spmagentJars[0]).Replace("blocks-agents-", "");
               // Everything from "-spm-releases-" on is dropped, so the example gives "2.0.9"; a
               // name without it is kept whole.
-              if (verStringIndex.Contains("-spm-releases-"))
+              if (verStringIndex.IndexOf("-spm-releases-") >= 0)
                 verStringIndex = verStringIndex.Remove(verStringIndex.IndexOf("-spm-releases-"));
               Version = verStringIndex;
             }
